@@ -1,0 +1,54 @@
+using Agilent.N5467A.FrameworkApi;
+using TestStepLib;
+
+namespace Agilent.N5467A.FwAdapter1.Singletons
+{
+  public class EvaluatorAdapter : IFwEvaluator
+  {
+    public double Evaluate(string str)
+    {
+      double val = Evaluator.Instance.Evaluate(str);
+      return val;
+    }
+
+    public double GetVar(string var)
+    {
+      double retVal = Evaluator.Instance.GetVar(var);
+      return retVal;
+    }
+
+    public bool IsVarDefined(string var)
+    {
+      return Evaluator.Instance.IsVarDefined(var);
+    }
+
+    public string SubstituteVars(string input)
+    {
+      string x = Evaluator.Instance.SubstituteVars(input);
+      return x;
+    }
+
+    public void SetVar(string var, string val)
+    {
+      Evaluator.Instance.SetVar(var, val);
+    }
+
+    public void SetVar(string var, double val)
+    {
+      Evaluator.Instance.SetVar(var, val);
+    }
+
+    public void RemoveVar(string var)
+    {
+      Evaluator.Instance.RemoveVar(var);
+    }
+
+    internal object FwObject
+    {
+      get
+      {
+        return Evaluator.Instance;
+      }
+    }
+  }
+}

@@ -1,0 +1,181 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using Agilent.Infiniium.AppFW.Remote;
+using Agilent.N5467A.FrameworkApi;
+using Agilent.N5467A.FrameworkApi.Framework;
+using Agilent.N5467A.FrameworkApi.Framework.Api.Singletons;
+using Agilent.N5467A.FwAdapter1.Classes;
+using Agilent.N5467A.FwAdapter1.Singletons;
+using AgtAppUtilClass;
+using TestStepLib;
+using FileTransferDirection = Agilent.N5467A.FrameworkApi.Framework.FileTransferDirection;
+using FwFileTransferDirection = AgtAppUtilClass.Sicl.FileTransferDirection;
+
+namespace Agilent.N5467A.FwAdapter1
+{
+    /// <summary>
+    /// Provides methods that convert between an adapter layer type and an actual framework type
+    /// </summary>
+    public abstract class ClassConverters
+    {
+   
+        public static MessageEventArgsAdapter ToUdaType(MessageEventArgs args)
+        {
+            
+            return new MessageEventArgsAdapter(args)
+                       {
+                           Buttons = args.Buttons,
+                           Caption = args.Caption,
+                           DefaultButton = args.DefaultButton,
+                           Icon = args.Icon,
+                           Message = args.Message,
+                           SuppressionResponse = args.SuppressionResponse,
+                           Wrap = args.Wrap    
+                       };
+        }
+
+        public static MessageEventArgs ToFwType(IFwMessageEventArgsAdapter argsAdapter)
+        {
+            return new MessageEventArgs
+                       {
+                           Buttons = argsAdapter.Buttons, 
+                           Caption = argsAdapter.Caption,
+                           DefaultButton = argsAdapter.DefaultButton,
+                           Icon = argsAdapter.Icon,
+                           Message = argsAdapter.Message,
+                           SuppressionResponse = argsAdapter.SuppressionResponse,
+                           Wrap = argsAdapter.Wrap   
+                       };
+        }
+
+
+        public static AskForDataArgsAdapter ToUdaType(AskForDataArgs args)
+        {
+            return new AskForDataArgsAdapter(args)
+                       {
+                           Caption = args.Caption,
+                           InitialData = args.InitialData,
+                           Message = args.Message,
+                       };
+        }
+
+       
+        public static AskForDataArgs ToFwType(IFwAskForDataArgsAdapter args)
+        {
+            var result = new AskForDataArgs()
+                             {
+                                 Caption = args.Caption,
+                                 InitialData = args.InitialData,
+                                 Message = args.Message,
+                             };
+
+            var maxSupportedFsl = HardwareProfile.GetHostAppMaxSupportedFsl();
+            if (maxSupportedFsl >= HardwareProfile.AskForDataBrowseFeatureMinFsl)
+            {
+                new BrowseFileTypeSetter().Execute(args, ref result);
+            }
+            return result;
+        }
+
+     
+     
+
+        public static SiclAdapter ToUdaType(Sicl io)
+        {
+            return new SiclAdapter(io);
+        }
+
+        public static Sicl ToFwType(IFwSiclAdapter io)
+        {
+            var result = io.FwObject as Sicl;
+            if (result == null)
+                throw new ArgumentException("Unable to retrieve io from connection");
+
+            return result;
+        }
+
+
+        public static FwFileTransferDirection ToFwType(FileTransferDirection direction)
+        {
+            switch (direction)
+            {
+                case FileTransferDirection.Read:
+                    return FwFileTransferDirection.Read;
+                case FileTransferDirection.Write:
+                    return FwFileTransferDirection.Write;
+                default:
+                    throw new ArgumentOutOfRangeException("direction");
+            }
+        }
+
+
+        public static TestStepLib.Evaluator ToFwType(IFwEvaluator fwEvaluator)
+        {
+            var adapter = fwEvaluator as EvaluatorAdapter;
+            if (adapter == null)
+                throw new ArgumentException("Failed to access EvaluatorAdapter");
+
+            var result = adapter.FwObject as TestStepLib.Evaluator;
+            if (result == null)
+                throw new ArgumentException("Failed to access Evaluator");
+
+            return result;
+        }
+
+        public static SiclDevice ToFwType(IFwSiclDeviceAdapter fwSiclDeviceAdapter)
+        {
+            var fwSiclDevice = new SiclDevice
+                                   {
+                                       Address = fwSiclDeviceAdapter.Address,
+                                       DeviceName = fwSiclDeviceAdapter.DeviceName,
+                                       FormattedAddress = fwSiclDeviceAdapter.FormattedAddress,
+                                       FullErrorQuery = fwSiclDeviceAdapter.FullErrorQuery,
+                                       DetermineErrorNumerically = fwSiclDeviceAdapter.DetermineErrorNumerically,
+                                       NoErrString = fwSiclDeviceAdapter.NoErrString,
+                                       ConnectionMethod = EnumConverters.ToFwType(fwSiclDeviceAdapter.ConnectionMethod),
+                                   };
+            return fwSiclDevice;
+        }
+
+
+        public static TestStepLib.Choice ToFwType(IFwChoiceAdapter fwChoiceAdapter)
+        {
+            var fwChoice = new TestStepLib.Choice()
+                {
+                    Name = fwChoiceAdapter.Name,
+                    Value = fwChoiceAdapter.Value,
+                };
+            return fwChoice;
+        }
+
+        public static OneOfNCombo ToFwType(IFwOneOfNComboAdapter fwOneOfNComboAdapter)
+        {
+            if (fwOneOfNComboAdapter == null)
+            {
+                return null;
+            }
+            var fwChoices = from c in fwOneOfNComboAdapter.Choices
+                            select new TestStepLib.Choice() { Name = c.Name, Value = c.Value };
+            var result = new OneOfNCombo()
+                             {
+                                 LabelString = fwOneOfNComboAdapter.LabelString,
+                                 Choices = fwChoices.ToArray(),
+                                 CanEdit = fwOneOfNComboAdapter.CanEdit,
+                             };
+
+            return result;
+        }
+
+
+        private class BrowseFileTypeSetter
+        {
+            internal void Execute(IFwAskForDataArgsAdapter args, ref AskForDataArgs result)
+            {
+                result.BrowseEnabled = args.BrowseEnabled;
+                result.BrowseFileType = args.BrowseFileType;
+            }
+        }
+
+    }
+}

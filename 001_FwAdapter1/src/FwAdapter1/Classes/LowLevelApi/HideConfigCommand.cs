@@ -1,0 +1,69 @@
+using System;
+using AgilentATE.Framework.FW;
+
+namespace Agilent.N5467A.FwAdapter1.LowLevelApi
+{
+    /// <summary>
+    /// Defines a hide config command. 
+    /// </summary>
+    public class HideConfigCommand : LowLevelApiCommand
+    {
+        public HideConfigCommand(string commandLine)
+            : base(commandLine, false)
+        {
+            if (!string.IsNullOrEmpty(InvalidReason))
+                return;
+
+            if (NumParameters < 1)
+                InvalidReason =
+                    "HideConfig requires one argument: config variable name.\r\n" +
+                    "Example: HideConfig SignalType";
+        }
+
+        internal static bool Is(string commandLine)
+        {
+            var result = (commandLine.Equals("HideConfig") || commandLine.StartsWith("HideConfig "));
+            return result;
+        }
+
+        protected override string Do()
+        {
+            Configs.Hide(GetParameter(1), true);
+
+            return string.Empty;
+        }
+
+        internal override bool ReferencesInternalVariable(string variableName)
+        {
+            return false;
+        }
+
+        internal override bool ReferencesConfig(string configName)
+        {
+            bool result = (GetParameter(1) == configName);
+            return result;
+        }
+
+        internal override void ChangeInternalVariableReference(string currentName, string newName)
+        {
+        }
+
+        internal override void ChangeConfigReference(string currentName, string newName)
+        {
+            if (!ReferencesConfig(currentName))
+                return;
+                
+            ChangeParameter(1, newName);
+        }
+
+        internal override bool ReferencesConnection(string connectionName)
+        {
+            return false;
+        }
+
+        internal override void ChangeConnectionReference(string currentName, string newName)
+        {
+
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using Agilent.N5467A.FrameworkApi;
+using Agilent.N5467A.FrameworkApi.Framework;
+using Agilent.N5467A.FwAdapter1.Classes;
+using AgilentATE.Framework.FW;
+using AgtAppUtilClass;
+
+namespace Agilent.N5467A.FwAdapter1.Singletons
+{
+    public class IoManagerAdapter : IFwIoManager
+    {
+        public SiclWrapper Scope
+        {
+            get
+            {
+                SiclAdapter siclAdapter = new SiclAdapter(IO.Scope);
+                SiclWrapper siclWrapper = new SiclWrapper(siclAdapter);
+                return siclWrapper;
+            }
+        }
+
+        public SiclWrapper GetConnection(string name)
+        {
+            Sicl s = IO.GetConnection(name);
+            SiclAdapter siclAdapter = new SiclAdapter(s);
+            SiclWrapper siclWrapper = new SiclWrapper(siclAdapter);
+            return siclWrapper;
+            
+        }
+    }
+}

@@ -1,0 +1,18 @@
+namespace Agilent.N5467A.FwAdapter1.Classes
+{
+	public class ArrayNodeAdapter : NodeAdapter
+	{
+		private readonly MathExpr.ArrayNode mFwObject;
+
+		public ArrayNodeAdapter(MathExpr.ArrayNode fwObject) : base(fwObject)
+		{
+			this.mFwObject = fwObject;
+		}
+
+		public override string ToString()
+		{
+			string ret = this.mFwObject.ToString();
+			return ret;
+		}
+	}
+}
