@@ -15,10 +15,12 @@ using Agilent.N5467A.Basics;
 using Agilent.N5467A.FrameworkApi;
 using Agilent.N5467A.FrameworkApi.Framework;
 using Agilent.N5467A.GeneratedAppCore;
-using Agilent.N5467A.Infiniium.Remote;
+using Agilent.Infiniium.AppFW.Remote;
 using AgtAppUtilClass;
-using AutomatedTestEngine.Framework;
+using AgilentATE.Framework;
 using TestStepLib.Steps;
+using Framework = Agilent.N5467A.FrameworkApi.Framework;
+using Utils = Agilent.N5467A.GeneratedAppCore.Utils;
 
 namespace Agilent.N5467A.FwAdapter1
 {
@@ -93,7 +95,7 @@ namespace Agilent.N5467A.FwAdapter1
           case "Uda":
             basePath = Path.Combine(Framework.Api.Singletons.Settings.ApplicationDataUdaDir, "ConsoleApps");
             break;
-          case "Enterprise":
+          case "App":
             basePath = Path.Combine(Framework.Api.Singletons.Settings.ApplicationDataAppDir, "ConsoleApps");
             break;
           default:

@@ -4,7 +4,7 @@ using System.IO;
 using System.Xml;
 using Agilent.N5467A.Basics;
 using Agilent.N5467A.FrameworkApi;
-using Agilent.N5467A.FrameworkApi.Framework.Api.Singletons;
+using static Agilent.N5467A.FrameworkApi.Framework.Api.Singletons;
 using Agilent.N5467A.FwAdapter1.Singletons;
 using Agilent.N5467A.FwAdapter1.Steps;
 using Agilent.N5467A.GeneratedAppCore;
@@ -12,7 +12,7 @@ using Agilent.Infiniium.AppFW.Basics;
 using TestStepLib;
 using TestStepLib.Objects;
 using TestStepLib.Steps;
-using AppInfo = Agilent.N5467A.FrameworkApi.Framework.Api.Singletons.AppInfo;
+using Framework = Agilent.N5467A.FrameworkApi.Framework.Api;
 using Settings = TestStepLib.Settings;
 
 namespace Agilent.N5467A.FwAdapter1

@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using Agilent.Infiniium.AppFW.Remote;
 using Agilent.N5467A.FrameworkApi;
 using Agilent.N5467A.FrameworkApi.Framework;
-using Agilent.N5467A.FrameworkApi.Framework.Api.Singletons;
+using static Agilent.N5467A.FrameworkApi.Framework.Api.Singletons;
 using Agilent.N5467A.FwAdapter1.Classes;
 using Agilent.N5467A.FwAdapter1.Singletons;
 using AgtAppUtilClass;
@@ -17,10 +17,10 @@ namespace Agilent.N5467A.FwAdapter1
     /// <summary>
     /// Provides methods that convert between an adapter layer type and an actual framework type
     /// </summary>
-    public abstract class ClassConverters
+    public static class ClassConverters
     {
    
-        public static MessageEventArgsAdapter ToUdaType(MessageEventArgs args)
+        public static MessageEventArgsAdapter ToUdaType(this MessageEventArgs args)
         {
             
             return new MessageEventArgsAdapter(args)
@@ -35,7 +35,7 @@ namespace Agilent.N5467A.FwAdapter1
                        };
         }
 
-        public static MessageEventArgs ToFwType(IFwMessageEventArgsAdapter argsAdapter)
+        public static MessageEventArgs ToFwType(this IFwMessageEventArgsAdapter argsAdapter)
         {
             return new MessageEventArgs
                        {
@@ -101,9 +101,9 @@ namespace Agilent.N5467A.FwAdapter1
             switch (direction)
             {
                 case FileTransferDirection.Read:
-                    return FwFileTransferDirection.Read;
+                    return FwFileTransferDirection.FwToApp;
                 case FileTransferDirection.Write:
-                    return FwFileTransferDirection.Write;
+                    return FwFileTransferDirection.AppToFw;
                 default:
                     throw new ArgumentOutOfRangeException("direction");
             }
@@ -123,7 +123,7 @@ namespace Agilent.N5467A.FwAdapter1
             return result;
         }
 
-        public static SiclDevice ToFwType(IFwSiclDeviceAdapter fwSiclDeviceAdapter)
+        public static SiclDevice ToFwType(this IFwSiclDeviceAdapter fwSiclDeviceAdapter)
         {
             var fwSiclDevice = new SiclDevice
                                    {

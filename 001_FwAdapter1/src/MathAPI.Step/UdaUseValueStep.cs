@@ -10,6 +10,8 @@ using Agilent.N5467A.GeneratedAppCore;
 using AgilentATE.Framework;
 using Agilent.N5467A.Basics;
 using TestStepLib.Steps;
+using Utils = Agilent.N5467A.GeneratedAppCore.Utils;
+using Utilities = AgtAppUtilClass.Utilities;
 
 namespace Agilent.N5467A.FwAdapter1.Steps
 {

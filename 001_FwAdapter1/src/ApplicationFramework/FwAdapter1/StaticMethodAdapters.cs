@@ -8,12 +8,12 @@ using Agilent.N5467A.FrameworkApi.Framework;
 using Agilent.N5467A.FwAdapter1.Classes;
 using Agilent.N5467A.FwAdapter1.Singletons;
 using Agilent.N5467A.FwAdapter1.Steps;
-using TallalorAppUtilClass;
-using TallalorAppUtilClass.Utilities;
+using AgtAppUtilClass;
+using AgtAppUtilClass.Utilities;
 using MathExpr;
 using TestStepLib;
 using TestStepLib.Steps;
-using Utils = TallalorAppUtilClass.Utils;
+using Utils = AgtAppUtilClass.Utils;
 
 
 

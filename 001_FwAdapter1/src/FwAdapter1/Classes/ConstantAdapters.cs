@@ -1,6 +1,6 @@
 using System;
 using Agilent.N5467A.FrameworkApi;
-using Agilent.N5467A.FrameworkApi.Framework.Api.Singletons;
+using static Agilent.N5467A.FrameworkApi.Framework.Api.Singletons;
 
 namespace Agilent.N5467A.FwAdapter1
 {

@@ -5,7 +5,7 @@ using Agilent.N5467A.FrameworkApi;
 using AgilentATE.Framework;
 using Agilent.N5467A.Basics;
 using Agilent.N5467A.FrameworkApi.Framework;
-using Agilent.N5467A.FrameworkApi.Framework.Api.Singletons;
+using static Agilent.N5467A.FrameworkApi.Framework.Api.Singletons;
 using Agilent.N5467A.FwAdapter1.Classes;
 using Agilent.N5467A.GeneratedAppCore;
 using TestStepLib;

@@ -9,7 +9,7 @@ using TestStepLib;
 using TestStepLib.Steps;
 using Agilent.N5467A.Basics;
 using Agilent.N5467A.FrameworkApi.Framework;
-using Agilent.N5467A.FrameworkApi.Framework.Api.Singletons;
+using static Agilent.N5467A.FrameworkApi.Framework.Api.Singletons;
 using Agilent.N5467A.FwAdapter1.Singletons;
 using Agilent.N5467A.GeneratedAppCore;
 using Sicl = AgtAppUtilClass.Sicl;

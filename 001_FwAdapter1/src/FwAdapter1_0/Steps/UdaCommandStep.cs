@@ -8,6 +8,7 @@ namespace Agilent.N5467A.FwAdapter1.Steps
 	using Agilent.N5467A.GeneratedAppCore;
 	using AgtAppUtilClass;
 	using TestStepLib.Steps;
+	using Utils = Agilent.N5467A.GeneratedAppCore.Utils;
 	using System.Security.Permissions;
 	using System.Xml.XPath;
 

@@ -6,7 +6,7 @@ namespace Agilent.N5467A.FwAdapter1.Steps
 	using Agilent.N5467A.FrameworkApi;
 	using Agilent.N5467A.FrameworkApi.Framework;
 	using Agilent.N5467A.GeneratedAppCore;
-	using Agilent.N5467A.GeneratedAppCore.MainModel;
+	using static Agilent.N5467A.GeneratedAppCore.MainModel;
 	using TestStepLib;
 	using TestStepLib.Steps;
 	using System.Xml.XPath;

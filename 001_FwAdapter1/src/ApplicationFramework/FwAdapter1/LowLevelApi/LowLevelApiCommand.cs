@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using TallalorAppUtilClass;
+using AgtAppUtilClass;
 
 namespace Agilent.N5467A.FwAdapter1.LowLevelApi
 {

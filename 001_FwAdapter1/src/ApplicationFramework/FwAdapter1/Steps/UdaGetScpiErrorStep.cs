@@ -49,7 +49,7 @@ namespace Agilent.N5467A.FwAdapter1.Steps
 
     public string Execute(IFwSiclAdapter ioAdapter)
     {
-      TallalorAppUtilClass.Sicl iface;
+      AgtAppUtilClass.Sicl iface;
 
       if (ioAdapter == null)
       {

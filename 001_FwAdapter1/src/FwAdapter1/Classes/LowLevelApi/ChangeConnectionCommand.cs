@@ -1,5 +1,5 @@
 using System.Threading;
-using AgilentATE.Framework.FW;
+using static AgilentATE.Framework.FW;
 using AgtAppUtilClass;
 
 namespace Agilent.N5467A.FwAdapter1.LowLevelApi

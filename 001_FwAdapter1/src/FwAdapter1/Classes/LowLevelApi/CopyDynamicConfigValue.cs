@@ -1,5 +1,5 @@
 using System;
-using Agilent.N5467A.FrameworkApi.Framework.Api.Singletons;
+using static Agilent.N5467A.FrameworkApi.Framework.Api.Singletons;
 
 namespace Agilent.N5467A.FwAdapter1.LowLevelApi
 {

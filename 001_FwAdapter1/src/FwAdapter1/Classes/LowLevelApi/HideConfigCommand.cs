@@ -1,5 +1,5 @@
 using System;
-using AgilentATE.Framework.FW;
+using static AgilentATE.Framework.FW;
 
 namespace Agilent.N5467A.FwAdapter1.LowLevelApi
 {

@@ -1,7 +1,7 @@
 using Agilent.N5467A.FrameworkApi;
 using Agilent.N5467A.FrameworkApi.Framework;
 using Agilent.N5467A.FwAdapter1.Classes;
-using AgilentATE.Framework.FW;
+using static AgilentATE.Framework.FW;
 using AgtAppUtilClass;
 
 namespace Agilent.N5467A.FwAdapter1.Singletons

@@ -4,6 +4,7 @@ namespace Agilent.N5467A.FwAdapter1.Classes
     using AgtAppUtilClass;
 
     using MathExpr;
+    using Framework = Agilent.N5467A.FrameworkApi.Framework;
 
     /// <summary>
     /// Wraps framework object.

@@ -13,6 +13,8 @@ namespace Agilent.N5467A.FwAdapter1.Steps
     using AgtAppUtilClass;
 
     using TestStepLib.Steps;
+    using Framework = Agilent.N5467A.FrameworkApi.Framework;
+    using Utils = Agilent.N5467A.GeneratedAppCore.Utils;
 
     /// <summary>
     /// Test step that launches an external application and waits for its output file.

@@ -7,6 +7,7 @@ namespace Agilent.N5467A.FwAdapter1.Steps
     using Agilent.N5467A.GeneratedAppCore;
 
     using TestStepLib.Steps;
+    using Framework = Agilent.N5467A.FrameworkApi.Framework;
 
     /// <summary>
     /// Test step that sleeps for an evaluated duration.

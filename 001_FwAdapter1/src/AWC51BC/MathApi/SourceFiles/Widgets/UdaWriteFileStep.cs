@@ -89,9 +89,9 @@ namespace Agilent.N5467A.FwAdapter1.Steps
             switch (mWriteMode)
             {
                 case WriteFileMode.OverwriteFile:
-                case WriteFileMode.AppendOnNewLine:
                     appendToFile = false;
                     break;
+                case WriteFileMode.AppendOnNewLine:
                 case WriteFileMode.AppendOnCurrentLine:
                     appendToFile = true;
                     break;
@@ -103,7 +103,7 @@ namespace Agilent.N5467A.FwAdapter1.Steps
             {
                 IEnumerable enumerableObject = null;
                 double numIterations = 0;
-                output = new StreamWriter(OutputFullPath, !appendToFile);
+                output = new StreamWriter(OutputFullPath, appendToFile);
                 if (doubleArrayToWrite != null)
                 {
                     enumerableObject = doubleArrayToWrite;
