@@ -9,6 +9,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Threading;
+using System.Windows.Forms;
 using AgtAppUtilClass;
 
 namespace AgilentATE.Framework
@@ -30,12 +31,26 @@ namespace AgilentATE.Framework
         }
 
         /// <summary>
+        /// Set by a test to act as a framework older than the dynamic services: each then throws NotImplementedException.
+        /// </summary>
+        public static bool DynamicServicesMissing { get; set; }
+
+        /// <summary>
         /// Answers the dynamic services the stand-in can compute; throws NotImplementedException for the others.
         /// </summary>
         public static object[] ExecuteDynamicService(string name, object[] args)
         {
-            switch (name)
+            switch (DynamicServicesMissing ? string.Empty : name)
             {
+                case "IsScopeAppRunningLocally":
+                    return new object[] { mIsLocalAddress(IO.Scope.DeviceAddress) };
+                case "GetVersionInfoOfScope":
+                    Sicl scope = Sicl.Create(new SiclDevice { DeviceName = "scope", Address = mArgument<string>(name, args) });
+                    scope.Connect();
+                    return new object[] { scope.Query("*IDN?") };
+                case "SetHardwareProfile":
+                    mRecord("SetHardwareProfile " + mArgument<string>(name, args));
+                    return new object[0];
                 case "IsSiclAddressLocal":
                     return new object[] { mIsLocalAddress(mArgument<string>(name, args)) };
                 case "PrimaryInstrumentNickname":
@@ -336,9 +351,13 @@ namespace AgilentATE.Framework
 
         public static class Connection
         {
+            // The framework asks the user to change the connection; its GUI thread first runs what was queued there,
+            // so the record says whether the run dialog (Utils.ParentDialog) was hidden meanwhile.
             public static void ChangeConnection(string connectionName)
             {
-                mRecord("ChangeConnection " + connectionName);
+                Form runDialog = Utils.ParentDialog;
+                bool hidden = (bool)runDialog.Invoke(new Func<bool>(() => runDialog.Opacity == 0d));
+                mRecord("ChangeConnection " + connectionName + (hidden ? " (run dialog hidden)" : string.Empty));
             }
         }
     }

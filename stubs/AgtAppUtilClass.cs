@@ -116,7 +116,7 @@ namespace AgtAppUtilClass
             get { return mDevice.DeviceName; }
         }
 
-        internal SiclDevice Device
+        public SiclDevice Device
         {
             get { return mDevice; }
         }
@@ -213,6 +213,7 @@ namespace AgtAppUtilClass
             string folder = Path.GetDirectoryName(Path.GetFullPath(destination));
             Directory.CreateDirectory(folder);
             File.Copy(source, destination, true);
+            Console.WriteLine("[Transfer] " + DeviceName + ": " + scpi + " " + source + " -> " + destination);
         }
 
         // The next error in the instrument's queue, read with the device's error query; null when there is none.
@@ -605,7 +606,8 @@ namespace AgtAppUtilClass
 
         /// <summary>
         /// The framework's run dialog, the parent of the add-in's dialogs; created on first use, with its
-        /// window handle, so that BeginInvoke works.
+        /// window handle, on a GUI thread of its own whose message loop runs what BeginInvoke queues, as the
+        /// framework's GUI thread does while a run goes on.
         /// </summary>
         public static Form ParentDialog
         {
@@ -615,9 +617,36 @@ namespace AgtAppUtilClass
                 {
                     if (sParentDialog == null)
                     {
-                        var form = new Form { Text = "Infiniium framework stand-in", ShowInTaskbar = false };
-                        IntPtr handle = form.Handle;
-                        sParentDialog = form;
+                        var created = new System.Threading.ManualResetEvent(false);
+                        Exception failure = null;
+                        var guiThread = new System.Threading.Thread(() =>
+                        {
+                            try
+                            {
+                                var form = new Form { Text = "Infiniium framework stand-in", ShowInTaskbar = false };
+                                IntPtr handle = form.Handle;
+                                sParentDialog = form;
+                            }
+                            catch (Exception e)
+                            {
+                                failure = e;
+                                return;
+                            }
+                            finally
+                            {
+                                created.Set();
+                            }
+
+                            Application.Run();
+                        });
+                        guiThread.IsBackground = true;
+                        guiThread.SetApartmentState(System.Threading.ApartmentState.STA);
+                        guiThread.Start();
+                        created.WaitOne();
+                        if (failure != null)
+                        {
+                            throw new InvalidOperationException("The stand-in's run dialog could not be created: " + failure.Message, failure);
+                        }
                     }
 
                     return sParentDialog;

@@ -3,6 +3,7 @@ using System.IO;
 using Agilent.N5467A.FwAdapter1;
 using AgilentATE.Framework;
 using TestStepLib;
+using TestStepLib.Test;
 
 namespace N5467A.ExampleHost
 {
@@ -35,7 +36,15 @@ namespace N5467A.ExampleHost
             events.OnAppStarted();
             Console.WriteLine("Project access: " + events.OnLoadAddInProject(FW.AppInfo.UdaAddInName, FW.AppInfo.UdaAddInUserDefinedVersion));
             events.OnStartingTrial();
-            events.OnStartingTestGroup("User Defined", 1);
+            try
+            {
+                events.OnStartingTestGroup("User Defined", 1);
+            }
+            catch (AbortTestException e)
+            {
+                // The framework ends the test that a step aborted and goes on with the run.
+                Console.WriteLine("[Run] Test aborted: " + e.Message);
+            }
             events.OnUserDefinedTestGroupEnded();
             events.OnRunEnded();
             events.OnAppExit();

@@ -15,7 +15,7 @@ namespace Agilent.N5467A.FwAdapter1.LowLevelApi
             }
             if (NumParameters < 1)
             {
-                InvalidReason = "LoadDynamicConfigs requires one argument: full path to config definition file.\\r\\nExample: LoadDynamicConfigs c:\\temp\\MyConfigDefinitions.xml";
+                InvalidReason = "LoadDynamicConfigs requires one argument: full path to config definition file.\r\nExample: LoadDynamicConfigs c:\\temp\\MyConfigDefinitions.xml";
             }
         }
 

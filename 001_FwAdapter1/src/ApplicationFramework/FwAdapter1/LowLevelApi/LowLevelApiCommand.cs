@@ -94,7 +94,10 @@ namespace Agilent.N5467A.FwAdapter1.LowLevelApi
 
     internal string DoCommand(bool debugRun)
     {
-      Validate();
+      if (!Valid)
+      {
+        throw new ArgumentException("Cannot execute step: " + CommandLine + "\nReason: " + InvalidReason);
+      }
       if (debugRun && !mCanDebug)
       {
         return "Valid command, but can only be executed inside a live application.";

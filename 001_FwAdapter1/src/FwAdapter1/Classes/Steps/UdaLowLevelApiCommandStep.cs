@@ -159,7 +159,7 @@ namespace Agilent.N5467A.FwAdapter1.Steps
         /// <returns></returns>
         public string GetParameter(int parmNum)
         {
-            return this.mCommand.GetParameter(parmNum);
+            return parmNum == 0 ? this.mCommand.Command : this.mCommand.GetParameter(parmNum);
         }
         
     }

@@ -115,6 +115,10 @@ namespace Agilent.N5467A.FwAdapter1.Steps
                     numIterations = stringArrayToWrite.Length;
                 }
 
+                if (mWriteMode == WriteFileMode.AppendOnNewLine)
+                {
+                    output.WriteLine();
+                }
                 if (enumerableObject != null)
                 {
                     var index = 0;
@@ -131,10 +135,6 @@ namespace Agilent.N5467A.FwAdapter1.Steps
                 }
                 else
                 {
-                    if (mWriteMode == WriteFileMode.AppendOnNewLine)
-                    {
-                        output.WriteLine();
-                    }
                     output.Write(scalarToWrite);
                 }
             }
