@@ -63,18 +63,21 @@ namespace Agilent.N5467A.Tests
         }
 
         [Fact]
-        public void TheRunManagerSetsProgressAndStopsSleepingWhenTheUserStops()
+        public void TheRunManagerSleepsSetsProgressAndStopsSleepingWhenTheUserStops()
         {
             using (new AddInHarness())
             {
                 var run = Api.Singletons.RunManager;
                 run.TestStepProgress = 40;
                 Assert.Equal(40, FW.Run.TestStepProgress);
+                var watch = Stopwatch.StartNew();
+                run.Sleep(100);
+                Assert.True(watch.ElapsedMilliseconds >= 90);
                 FW.Run.UserStopped = true;
                 try
                 {
                     Assert.True(run.UserStopped);
-                    var watch = Stopwatch.StartNew();
+                    watch.Restart();
                     run.Sleep(10000);
                     Assert.True(watch.ElapsedMilliseconds < 5000);
                 }

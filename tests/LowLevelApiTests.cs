@@ -133,7 +133,7 @@ namespace Agilent.N5467A.Tests
             step.ChangeInternalVariable("Old", "NewVariable");
 
             Assert.Equal(renamed, step.GetParameter(parameter));
-            Assert.Equal(step.Command, step.GetParameter(0));
+            Assert.Equal(commandLine.Split(' ')[0], step.GetParameter(0));
             Assert.Equal(string.Empty, step.GetParameter(3));
         }
     }

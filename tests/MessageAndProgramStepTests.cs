@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics;
 using System.Globalization;
@@ -28,9 +29,9 @@ namespace Agilent.N5467A.Tests
             return "UdaEcho" + Guid.NewGuid().ToString("N").Substring(0, 8);
         }
 
-        private static string mCopyConsoleApp(AddInHarness addIn, string name)
+        private static string mCopyConsoleApp(string dataFolder, string name)
         {
-            var path = Path.Combine(addIn.Folder, "ConsoleApps", name);
+            var path = Path.Combine(dataFolder, "ConsoleApps", name);
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             File.Copy("/bin/cat", path);
             return path;
@@ -66,7 +67,7 @@ namespace Agilent.N5467A.Tests
         }
 
         // Once a dialog of type T is up, hands it to act (on the UI thread, from a timer).
-        internal static void OnDialog<T>(Action<T> act) where T : Form
+        private static void mOnDialog<T>(Action<T> act) where T : Form
         {
             var timer = new Timer { Interval = 50 };
             timer.Tick += (sender, e) =>
@@ -202,7 +203,7 @@ namespace Agilent.N5467A.Tests
                 });
                 var step = new UdaUserMessageStep { Message = "Pick the rate", AskForData = "True", AskForDataVariableType = "ConfigChoice", AskForDataVariableName = "Rate" };
                 string instructions = null;
-                OnDialog<UserConfigComboDialog>(dialog =>
+                mOnDialog<UserConfigComboDialog>(dialog =>
                 {
                     instructions = dialog.Controls.OfType<Label>().Single().Text;
                     dialog.Controls.OfType<ComboBox>().Single().SelectedIndex = 1;
@@ -213,7 +214,7 @@ namespace Agilent.N5467A.Tests
                 Assert.Equal("Pick the rate", instructions);
                 Assert.Equal("5", Api.Singletons.Config.GetVariable("Rate"));
 
-                OnDialog<UserConfigComboDialog>(dialog => dialog.CancelButton.PerformClick());
+                mOnDialog<UserConfigComboDialog>(dialog => dialog.CancelButton.PerformClick());
                 Assert.Throws<UserCancelledTestException>(() => step.PerformStep());
                 Assert.Equal("5", Api.Singletons.Config.GetVariable("Rate"));
 
@@ -222,6 +223,29 @@ namespace Agilent.N5467A.Tests
                 Assert.Throws<UserCancelledTestException>(() => number.Execute(null));
                 addIn.Answer("Cancel\n");
                 Assert.Equal(string.Empty, number.HandleAskForData("Gain?", string.Empty, null, null));
+            }
+        }
+
+        [Theory]
+        [InlineData("Fast", "5")]
+        [InlineData("7.5", "7.5")]
+        public void TheEditableConfigDialogListsTheChoicesAndGivesTheTypedChoiceOrValue(string typed, string expected)
+        {
+            var choices = new List<Choice> { new Choice { Name = "Slow", Value = "2.5" }, new Choice { Name = "Fast", Value = "5" } };
+            using (var dialog = new UserConfigComboDialog { Caption = "Rate", Instructions = "Pick the rate", Choices = choices, CanEdit = true, SelectedChoiceValue = "2.5" })
+            {
+                string shown = null;
+                mOnDialog<UserConfigComboDialog>(form =>
+                {
+                    var combo = form.Controls.OfType<ComboBox>().Single();
+                    shown = form.Text + "|" + combo.Text + "|" + string.Join(",", combo.Items.Cast<string>()) + "|" + string.Join(",", form.Controls.OfType<Button>().Select(b => b.Text));
+                    combo.Text = typed;
+                    form.AcceptButton.PerformClick();
+                });
+
+                Assert.Equal(DialogResult.OK, dialog.ShowDialog());
+                Assert.Equal("Rate|Slow|Slow,Fast|OK,Cancel", shown);
+                Assert.Equal(expected, dialog.SelectedChoiceValue);
             }
         }
 
@@ -247,22 +271,27 @@ namespace Agilent.N5467A.Tests
             }
         }
 
-        [Fact]
-        public void ConsoleAppStepsLaunchAndCommandTheProgramAndTheExitCheckKillsItOnYes()
+        [Theory]
+        [InlineData("Uda")]
+        [InlineData("App")]
+        public void ConsoleAppStepsLaunchAndCommandTheProgramAndTheExitCheckKillsItOnYes(string productType)
         {
             var name = mNewConsoleAppName();
             using (var addIn = Start(
-                       Step("UdaConsoleApplicationStep", "ApplicationRelativePath", name),
-                       Step("UdaConsoleApplicationStep", "ApplicationRelativePath", name, "Command", "MEASURE %CFG:Lane%", "SuccessText", "measure 3", "TimeoutInMilliseconds", "5000")))
+                       Step("UdaConsoleApplicationStep", "GeneratedProductType", productType, "ApplicationRelativePath", name),
+                       Step("UdaConsoleApplicationStep", "GeneratedProductType", productType, "ApplicationRelativePath", name, "Command", "MEASURE %CFG:Lane%",
+                            "SuccessText", "measure 3", "TimeoutInMilliseconds", "5000")))
             {
                 try
                 {
-                    mCopyConsoleApp(addIn, name);
+                    var appFolder = Path.Combine(addIn.Folder, "app");
+                    Settings.GetInstance().ApplicationDataAppDir = appFolder;
+                    mCopyConsoleApp(productType == "App" ? appFolder : addIn.Folder, name);
                     Api.Singletons.Config.SetVariable("Lane", "3");
 
                     RunGroup(addIn);
 
-                    var log = Path.Combine(addIn.Folder, UdaConsoleApplicationStep.CosoleAppLogFileName);
+                    var log = Path.Combine(appFolder, UdaConsoleApplicationStep.CosoleAppLogFileName);
                     Assert.Equal(name + Environment.NewLine, File.ReadAllText(log));
                     Assert.Single(Process.GetProcessesByName(name));
                     addIn.Answer("Yes\n");
@@ -288,7 +317,7 @@ namespace Agilent.N5467A.Tests
             {
                 try
                 {
-                    var path = mCopyConsoleApp(addIn, name);
+                    var path = mCopyConsoleApp(addIn.Folder, name);
                     var launch = new UdaConsoleApplicationStep { ConsoleAppLogPath = addIn.Folder };
                     var command = new UdaConsoleApplicationStep { Command = "MEASURE", SuccessText = "OK", FailureText = "Error", TimeoutInMilliseconds = "300" };
 
@@ -321,7 +350,7 @@ namespace Agilent.N5467A.Tests
             var name = mNewConsoleAppName();
             using (var addIn = new AddInHarness())
             {
-                var orphan = new Process { StartInfo = { FileName = mCopyConsoleApp(addIn, name), UseShellExecute = false, RedirectStandardInput = true } };
+                var orphan = new Process { StartInfo = { FileName = mCopyConsoleApp(addIn.Folder, name), UseShellExecute = false, RedirectStandardInput = true } };
                 try
                 {
                     orphan.Start();
@@ -385,7 +414,7 @@ namespace Agilent.N5467A.Tests
                             Thread.Sleep(10);
                         }
                     }
-                });
+                }) { IsBackground = true };
                 holder.Start();
 
                 step.Execute();

@@ -318,7 +318,7 @@ namespace Agilent.N5467A.FwAdapter1.Steps
             {
                 if (File.Exists(OutputFullPath))
                 {
-                    ;
+                    File.Delete(OutputFullPath);
                 }
 
                 string fullPath;
