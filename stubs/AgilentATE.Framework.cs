@@ -351,12 +351,12 @@ namespace AgilentATE.Framework
 
         public static class Connection
         {
-            // The framework asks the user to change the connection; its GUI thread first runs what was queued there,
-            // so the record says whether the run dialog (Utils.ParentDialog) was hidden meanwhile.
+            // The framework asks the user with a dialog, whose message loop first runs what was queued on the thread:
+            // the record says whether the run dialog (Utils.ParentDialog) was hidden meanwhile.
             public static void ChangeConnection(string connectionName)
             {
-                Form runDialog = Utils.ParentDialog;
-                bool hidden = (bool)runDialog.Invoke(new Func<bool>(() => runDialog.Opacity == 0d));
+                Application.DoEvents();
+                bool hidden = Utils.ParentDialog.Opacity == 0d;
                 mRecord("ChangeConnection " + connectionName + (hidden ? " (run dialog hidden)" : string.Empty));
             }
         }

@@ -116,6 +116,7 @@ namespace AgtAppUtilClass
             get { return mDevice.DeviceName; }
         }
 
+        // The session's device settings; a test may change them (e.g. the error query).
         public SiclDevice Device
         {
             get { return mDevice; }
@@ -599,58 +600,29 @@ namespace AgtAppUtilClass
 
     public static class Utils
     {
-        private static readonly object sLock = new object();
+        // One run dialog per thread: Mono's X11 driver is not safe with two threads pumping messages at once.
+        [ThreadStatic]
         private static Form sParentDialog;
 
         public static bool UserDefinedApp { get; set; }
 
         /// <summary>
         /// The framework's run dialog, the parent of the add-in's dialogs; created on first use, with its
-        /// window handle, on a GUI thread of its own whose message loop runs what BeginInvoke queues, as the
-        /// framework's GUI thread does while a run goes on.
+        /// window handle, on the calling (run) thread: what BeginInvoke queues on it runs when that thread next
+        /// handles its messages, as when the framework shows a dialog.
         /// </summary>
         public static Form ParentDialog
         {
             get
             {
-                lock (sLock)
+                if (sParentDialog == null)
                 {
-                    if (sParentDialog == null)
-                    {
-                        var created = new System.Threading.ManualResetEvent(false);
-                        Exception failure = null;
-                        var guiThread = new System.Threading.Thread(() =>
-                        {
-                            try
-                            {
-                                var form = new Form { Text = "Infiniium framework stand-in", ShowInTaskbar = false };
-                                IntPtr handle = form.Handle;
-                                sParentDialog = form;
-                            }
-                            catch (Exception e)
-                            {
-                                failure = e;
-                                return;
-                            }
-                            finally
-                            {
-                                created.Set();
-                            }
-
-                            Application.Run();
-                        });
-                        guiThread.IsBackground = true;
-                        guiThread.SetApartmentState(System.Threading.ApartmentState.STA);
-                        guiThread.Start();
-                        created.WaitOne();
-                        if (failure != null)
-                        {
-                            throw new InvalidOperationException("The stand-in's run dialog could not be created: " + failure.Message, failure);
-                        }
-                    }
-
-                    return sParentDialog;
+                    var form = new Form { Text = "Infiniium framework stand-in", ShowInTaskbar = false };
+                    IntPtr handle = form.Handle;
+                    sParentDialog = form;
                 }
+
+                return sParentDialog;
             }
         }
 

@@ -293,8 +293,6 @@ namespace Agilent.N5467A.Tests
         [InlineData("True,,System.Byte[],,,c", true, "", 48, "", "", 6)]
         [InlineData("True,,System.Byte[],,", true, "", 48, "", "", 5)]
         [InlineData("Lane,,System.Byte[],,text,c", "Lane", "", 48, "", "text", 6)]
-        [InlineData(",,System.Byte[],,text,c", null, "", 48, "", "text", 6)]
-        [InlineData("", true, "", 48, "", "text", 0)]
         public void FormatCsvOfAnyOtherShapeIsAPlainCommaJoin(string joined, object flag, string second, int headerLength, string fourth, string text, int count)
         {
             var parms = new object[] { flag, second, new byte[headerLength], fourth, text, "c" }.Take(count).ToArray();

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Windows.Forms;
 using Agilent.N5467A.FrameworkApi;
 using Agilent.N5467A.FrameworkApi.Framework;
 using Agilent.N5467A.FwAdapter1;
@@ -77,8 +78,8 @@ namespace Agilent.N5467A.Tests
                 ((TestStep)step).PerformStep();
 
                 Assert.Equal(new[] { "ChangeConnection Lane 2 probe (run dialog hidden)" }, FW.Actions);
-                var runDialog = Utils.ParentDialog;
-                Assert.Equal(1d, (double)runDialog.Invoke(new Func<double>(() => runDialog.Opacity)));
+                Application.DoEvents();
+                Assert.Equal(1d, Utils.ParentDialog.Opacity);
             }
         }
 

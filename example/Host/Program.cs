@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using Agilent.N5467A.FwAdapter1;
 using AgilentATE.Framework;
+using AgtAppUtilClass.Utilities;
 using TestStepLib;
 using TestStepLib.Test;
 
@@ -45,7 +46,15 @@ namespace N5467A.ExampleHost
                 // The framework ends the test that a step aborted and goes on with the run.
                 Console.WriteLine("[Run] Test aborted: " + e.Message);
             }
-            events.OnUserDefinedTestGroupEnded();
+            try
+            {
+                events.OnUserDefinedTestGroupEnded();
+            }
+            catch (UserCancelledTestException e)
+            {
+                // The framework ends the test that the user cancelled and goes on with the run.
+                Console.WriteLine("[Run] Test cancelled: " + e.Message);
+            }
             events.OnRunEnded();
             events.OnAppExit();
             return 0;

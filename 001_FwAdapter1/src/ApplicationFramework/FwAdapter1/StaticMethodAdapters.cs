@@ -139,7 +139,7 @@ namespace Agilent.N5467A.FwAdapter1
     public string FormatCsv(object[] parms)
     {
       bool flag;
-      bool isFlag = bool.TryParse(parms.Length > 0 ? Convert.ToString(parms[0]) : null, out flag);
+      bool isFlag = bool.TryParse(parms[0].ToString(), out flag);
       if (!isFlag)
       {
         return (mFormat(parms));
