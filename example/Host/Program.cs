@@ -37,27 +37,43 @@ namespace N5467A.ExampleHost
             events.OnAppStarted();
             Console.WriteLine("Project access: " + events.OnLoadAddInProject(FW.AppInfo.UdaAddInName, FW.AppInfo.UdaAddInUserDefinedVersion));
             events.OnStartingTrial();
+            mRaise(() => events.OnStartingTestGroup("User Defined", 1));
+            if (!sRunAborted)
+            {
+                mRaise(events.OnUserDefinedTestGroupEnded);
+            }
+            mRaise(events.OnRunEnded);
+            mRaise(events.OnAppExit);
+            return 0;
+        }
+
+        private static bool sRunAborted;
+
+        // The framework reports what a run event's steps throw as the end of that test and goes on with the run;
+        // an aborted run starts no further test group.
+        private static void mRaise(Action runEvent)
+        {
             try
             {
-                events.OnStartingTestGroup("User Defined", 1);
+                runEvent();
+            }
+            catch (AbortRunException e)
+            {
+                sRunAborted = true;
+                Console.WriteLine("[Run] Run aborted: " + e.Message);
             }
             catch (AbortTestException e)
             {
-                // The framework ends the test that a step aborted and goes on with the run.
                 Console.WriteLine("[Run] Test aborted: " + e.Message);
-            }
-            try
-            {
-                events.OnUserDefinedTestGroupEnded();
             }
             catch (UserCancelledTestException e)
             {
-                // The framework ends the test that the user cancelled and goes on with the run.
                 Console.WriteLine("[Run] Test cancelled: " + e.Message);
             }
-            events.OnRunEnded();
-            events.OnAppExit();
-            return 0;
+            catch (Exception e)
+            {
+                Console.WriteLine("[Run] Test failed: " + e.Message);
+            }
         }
     }
 }
