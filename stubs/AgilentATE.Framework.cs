@@ -1,6 +1,7 @@
 // Stand-in for the Infiniium framework's AgilentATE.Framework (not the real framework): the static FW entry
 // point (run manager, named connections, app info, configs, tests, automation, view, connection changes and the
-// dynamic services) and the table a step reports. What the framework would show or change in its window
+// dynamic services) and the table a step reports. The configs that LoadDynamicConfigs reads ("name=a|b|c", the
+// choices) become the app's user configs. What the framework would show or change in its window
 // (hidden tests, groups, configs and tabs, ARSL commands, connection changes, presets, tables) is printed
 // and recorded in FW.Actions.
 using System;
@@ -195,6 +196,7 @@ namespace AgilentATE.Framework
 
         public static class AppInfo
         {
+            // Minimum scope software version by scope frame version, for the app and for the add-in.
             private static readonly Dictionary<int, Version> sScopeCompatibility = new Dictionary<int, Version>();
             private static readonly Dictionary<int, Version> sScopeCompatibilityAddIn = new Dictionary<int, Version>();
 
@@ -213,17 +215,6 @@ namespace AgilentATE.Framework
             public static string UdaAddInName { get; set; }
 
             public static Version UdaAddInUserDefinedVersion { get; set; }
-
-            // Minimum scope software version by scope frame version, for the app and for the add-in.
-            public static IDictionary<int, Version> ScopeCompatibility
-            {
-                get { return sScopeCompatibility; }
-            }
-
-            public static IDictionary<int, Version> ScopeCompatibilityAddIn
-            {
-                get { return sScopeCompatibilityAddIn; }
-            }
 
             public static void ClearScopeCompatibilityInfo()
             {
@@ -247,9 +238,10 @@ namespace AgilentATE.Framework
         }
 
         /// <summary>
-        /// Dynamic configs. A config file holds "[tag]" lines and "name=value" lines: AddConfigs sets each config
-        /// variable and remembers the tag it was under; WriteTaggedConfigsToFile writes the variables of a tag
-        /// in the same form.
+        /// Dynamic configs. A config file holds "[tag]" lines and "name=value" lines, the value being the config's
+        /// choices separated by '|' (the first is the current value): AddConfigs registers each config as one of the
+        /// app's user configs, sets its config variable and remembers the tag it was under; WriteTaggedConfigsToFile
+        /// writes the current values of a tag's configs in the same form.
         /// </summary>
         public static class Configs
         {
@@ -280,7 +272,13 @@ namespace AgilentATE.Framework
                     }
 
                     string name = line.Substring(0, equals).Trim();
-                    TestStepLib.Config.GetInstance().SetVariable(name, line.Substring(equals + 1).Trim());
+                    string[] choices = line.Substring(equals + 1).Split('|').Select(c => c.Trim()).ToArray();
+                    TestStepLib.Config.GetInstance().SetVariable(name, choices[0]);
+                    TestStepLib.UserConfigs.GetInstance().AddConfig(new TestStepLib.OneOfNCombo
+                    {
+                        VariableName = name,
+                        Choices = choices.Select(c => new TestStepLib.Choice { Name = c, Value = c }).ToArray(),
+                    });
                     if (tag != null)
                     {
                         List<string> names;

@@ -246,7 +246,7 @@ namespace TestStepLib
     }
 
     /// <summary>
-    /// The app's user config combos, by variable name. The host (or a test) adds them with AddConfig.
+    /// The app's user config combos, by variable name. FW.Configs.AddConfigs (LoadDynamicConfigs) adds them.
     /// </summary>
     public class UserConfigs
     {

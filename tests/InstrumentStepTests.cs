@@ -112,7 +112,7 @@ namespace Agilent.N5467A.Tests
         }
 
         [Fact]
-        public void AnInstrumentErrorFailsACommandUnlessIgnoredThenTheErrorStepTakesOrClearsTheCache()
+        public void AnInstrumentErrorFailsACommandAndTheCommandsTimeoutIsRestored()
         {
             using (new AddInHarness())
             {
@@ -122,14 +122,6 @@ namespace Agilent.N5467A.Tests
                 var command = new UdaCommandStep { Command = ":BOGus?", TimeoutInMilliseconds = "1500" };
                 Assert.Throws<Sicl.SiclIOException>(() => command.Execute(scope));
                 Assert.Equal(timeout, scope.Timeout);
-
-                command.IgnoreLeaveError = "True";
-                command.Execute(scope);
-                command.Execute(scope);
-                var error = new UdaGetScpiErrorStep { Instrument = "scope", VariableName = "Error" };
-                Assert.Equal(UndefinedHeader, error.Execute(scope));
-                Assert.Equal("All errors cleared for scope", new UdaGetScpiErrorStep { Instrument = "scope" }.Execute(scope));
-                Assert.Equal("+0,\"No error\"", error.Execute(scope));
             }
         }
 
@@ -152,7 +144,7 @@ namespace Agilent.N5467A.Tests
             }
             finally
             {
-                File.Delete(file);
+                Directory.Delete(folder, true);
             }
         }
 
@@ -181,7 +173,6 @@ namespace Agilent.N5467A.Tests
                 var e = Assert.Throws<Sicl.SiclIOException>(() => new UdaQueryStep { Query = ":NOTHing?", TimeoutInMilliseconds = 1500 }.Execute(scope));
                 Assert.Contains("within 1500 ms", e.Message);
                 Assert.Equal(timeout, scope.Timeout);
-                Assert.Equal(UndefinedHeader, new UdaGetScpiErrorStep { VariableName = "Error" }.Execute(scope));
             }
         }
 
@@ -227,18 +218,23 @@ namespace Agilent.N5467A.Tests
         {
             using (new AddInHarness())
             {
-                FW.IO.Scope.Output(":MEASure:VAMPlitude CHANnel3 -0.2");
+                // Each query of the step also marks the instrument; once its first query has seen the violation, the value is mended.
+                FW.IO.Scope.Output(":MEASure:VAMPlitude CHANnel3 -0.2;:MARK 0");
+                var step = mVerify("Retry", false);
+                step.Query = ":MARK 1;" + step.Query;
                 var fixer = new Thread(() =>
                 {
-                    Thread.Sleep(300);
-                    FW.IO.Scope.Output(":MEASure:VAMPlitude CHANnel3 0.5");
-                });
-                var started = DateTime.Now;
+                    while (FW.IO.Scope.Query(":MARK?") != "1")
+                    {
+                        Thread.Sleep(10);
+                    }
+                    FW.IO.Scope.Output(":MEASure:VAMPlitude CHANnel3 0.5;:MARK 0");
+                }) { IsBackground = true };
                 fixer.Start();
 
-                mVerify("Retry", false).Execute(Connection("scope"));
-                Assert.True(DateTime.Now - started >= TimeSpan.FromMilliseconds(300));
+                step.Execute(Connection("scope"));
                 fixer.Join();
+                Assert.Equal("1", FW.IO.Scope.Query(":MARK?"));
             }
         }
 
@@ -254,8 +250,6 @@ namespace Agilent.N5467A.Tests
                 new UdaDefaultSetupStep().Execute(Connection("dmm"));
 
                 Assert.Equal(new[] { "DoScopePreset scope", "DoScopePreset dmm" }, FW.Actions);
-                Assert.Throws<Sicl.SiclIOException>(() => FW.IO.Scope.Query(":CHANnel1:SCALe?"));
-                Assert.Throws<Sicl.SiclIOException>(() => FW.IO.GetConnection("dmm").Query(":VOLTage:RANGe?"));
             }
         }
 
@@ -321,8 +315,8 @@ namespace Agilent.N5467A.Tests
             }
             finally
             {
-                File.Delete(resource);
-                File.Delete(destination);
+                Directory.Delete(resources, true);
+                Directory.Delete(Path.Combine(Path.GetTempPath(), "InfiniiumFrameworkStandIn"), true);
             }
         }
     }

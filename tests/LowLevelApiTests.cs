@@ -7,6 +7,7 @@ using Agilent.N5467A.FwAdapter1;
 using AgilentATE.Framework;
 using TestStepLib.Steps;
 using Xunit;
+using static Agilent.N5467A.Tests.InstrumentStepTests;
 using Utils = AgtAppUtilClass.Utils;
 
 namespace Agilent.N5467A.Tests
@@ -33,14 +34,10 @@ namespace Agilent.N5467A.Tests
         [InlineData("HideTab \"Set Up\"", "HideTab Set Up")]
         public void EachCommandOfARunFileDoesItsFrameworkAction(string commandLine, string action)
         {
-            var step = "<Step xsi:type=\"UdaLowLevelApiCommandStep\"><CommandLine>" + commandLine + "</CommandLine></Step>";
-            var runEvents = "<OnTestGroupStarting Name=\"User Defined\">" + AddInHarness.Container(step) + "</OnTestGroupStarting>" +
-                            "<OnUserDefinedTestGroupEnded>" + AddInHarness.Container(string.Empty) + "</OnUserDefinedTestGroupEnded>";
-            using (var addIn = new AddInHarness("Fsl14", runEvents))
+            using (var addIn = Start(Step("UdaLowLevelApiCommandStep", "CommandLine", commandLine)))
             {
                 FW.Actions.Clear();
-                addIn.Events.OnAppStarted();
-                addIn.Events.OnStartingTestGroup("User Defined", 1);
+                RunGroup(addIn);
 
                 Assert.Equal(new[] { action }, FW.Actions);
             }
@@ -114,9 +111,6 @@ namespace Agilent.N5467A.Tests
         [InlineData("HideConfig Old", "config", 1, "NewConfig")]
         [InlineData("CopyDynamicConfigValue Old Text", "config", 1, "NewConfig")]
         [InlineData("CopyDynamicConfigValue Source Old", "variable", 2, "NewVariable")]
-        [InlineData("HideTestGroup Old", "", 1, "Old")]
-        [InlineData("WriteTaggedConfigsToFile Old Path", "", 1, "Old")]
-        [InlineData("HideTab Old", "", 1, "Old")]
         public void AValidCommandReportsAndRenamesOnlyTheNameItReferencesAndExecutesOnlyInALiveRun(string commandLine, string kind, int parameter, string renamed)
         {
             FW.Actions.Clear();

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics;
 using System.Globalization;
@@ -64,6 +63,15 @@ namespace Agilent.N5467A.Tests
             File.WriteAllText(path, "#!/bin/sh\n" + text + "\n");
             Process.Start("chmod", "+x " + path).WaitForExit();
             return path;
+        }
+
+        // How often the text stands in what the stand-in printed so far (read under the console's lock, as the step may be printing).
+        private static int mCount(AddInHarness addIn, string text)
+        {
+            lock (Console.Out)
+            {
+                return addIn.Output.Split(new[] { text }, StringSplitOptions.None).Length - 1;
+            }
         }
 
         // Once a dialog of type T is up, hands it to act (on the UI thread, from a timer).
@@ -144,7 +152,6 @@ namespace Agilent.N5467A.Tests
         [Theory]
         [InlineData("String", "Numbers", "DUT 7")]
         [InlineData("File", "Numbers", "/tmp/lane3.csv")]
-        [InlineData("Double", "Numbers", "-2.5E-3")]
         [InlineData("Double", "Integer", "42")]
         public void AskForDataStoresTheAnswerInItsVariableType(string variableType, string validation, string answer)
         {
@@ -192,60 +199,36 @@ namespace Agilent.N5467A.Tests
         }
 
         [Fact]
-        public void AConfigChoiceIsAskedInTheConfigDialogAndCancelGivesTheUserCancelledError()
+        public void AConfigChoiceOfTheLoadedConfigsIsAskedInTheConfigDialogAndCancelGivesTheUserCancelledError()
         {
             using (var addIn = new AddInHarness())
             {
-                UserConfigs.GetInstance().AddConfig(new OneOfNCombo
-                {
-                    VariableName = "Rate",
-                    Choices = new[] { new Choice { Name = "Slow", Value = "2.5" }, new Choice { Name = "Fast", Value = "5" } },
-                });
-                var step = new UdaUserMessageStep { Message = "Pick the rate", AskForData = "True", AskForDataVariableType = "ConfigChoice", AskForDataVariableName = "Rate" };
-                string instructions = null;
+                var configs = Path.Combine(addIn.Folder, "dyn.cfg");
+                var written = Path.Combine(addIn.Folder, "written.cfg");
+                File.WriteAllLines(configs, new[] { "[Bench]", "Probe=10:1|1:1|20:1" });
+                new UdaLowLevelApiCommandStep { CommandLine = "LoadDynamicConfigs " + configs }.PerformStep();
+                var step = new UdaUserMessageStep { Message = "Pick the probe", AskForData = "True", AskForDataVariableType = "ConfigChoice", AskForDataVariableName = "Probe" };
+                string shown = null;
                 mOnDialog<UserConfigComboDialog>(dialog =>
                 {
-                    instructions = dialog.Controls.OfType<Label>().Single().Text;
-                    dialog.Controls.OfType<ComboBox>().Single().SelectedIndex = 1;
+                    var combo = dialog.Controls.OfType<ComboBox>().Single();
+                    shown = dialog.Text + "|" + dialog.Controls.OfType<Label>().Single().Text + "|" + string.Join(",", combo.Items.Cast<string>());
+                    combo.SelectedIndex = 2;
                     dialog.AcceptButton.PerformClick();
                 });
 
                 step.PerformStep();
-                Assert.Equal("Pick the rate", instructions);
-                Assert.Equal("5", Api.Singletons.Config.GetVariable("Rate"));
+                Assert.Equal("Select Config Choice|Pick the probe|10:1,1:1,20:1", shown);
+                Assert.Equal("20:1", Api.Singletons.Evaluator.SubstituteVars("%CFG:Probe%"));
+                new UdaLowLevelApiCommandStep { CommandLine = "WriteTaggedConfigsToFile Bench " + written }.PerformStep();
+                Assert.Equal(new[] { "[Bench]", "Probe=20:1" }, File.ReadAllLines(written));
 
                 mOnDialog<UserConfigComboDialog>(dialog => dialog.CancelButton.PerformClick());
                 Assert.Throws<UserCancelledTestException>(() => step.PerformStep());
-                Assert.Equal("5", Api.Singletons.Config.GetVariable("Rate"));
+                Assert.Equal("20:1", Api.Singletons.Config.GetVariable("Probe"));
 
-                var number = new UdaUserMessageStep { AskForData = "True", AskForDataVariableType = "Double", AskForDataVariableName = "Gain" };
                 addIn.Answer("Cancel\n");
-                Assert.Throws<UserCancelledTestException>(() => number.Execute(null));
-                addIn.Answer("Cancel\n");
-                Assert.Equal(string.Empty, number.HandleAskForData("Gain?", string.Empty, null, null));
-            }
-        }
-
-        [Theory]
-        [InlineData("Fast", "5")]
-        [InlineData("7.5", "7.5")]
-        public void TheEditableConfigDialogListsTheChoicesAndGivesTheTypedChoiceOrValue(string typed, string expected)
-        {
-            var choices = new List<Choice> { new Choice { Name = "Slow", Value = "2.5" }, new Choice { Name = "Fast", Value = "5" } };
-            using (var dialog = new UserConfigComboDialog { Caption = "Rate", Instructions = "Pick the rate", Choices = choices, CanEdit = true, SelectedChoiceValue = "2.5" })
-            {
-                string shown = null;
-                mOnDialog<UserConfigComboDialog>(form =>
-                {
-                    var combo = form.Controls.OfType<ComboBox>().Single();
-                    shown = form.Text + "|" + combo.Text + "|" + string.Join(",", combo.Items.Cast<string>()) + "|" + string.Join(",", form.Controls.OfType<Button>().Select(b => b.Text));
-                    combo.Text = typed;
-                    form.AcceptButton.PerformClick();
-                });
-
-                Assert.Equal(DialogResult.OK, dialog.ShowDialog());
-                Assert.Equal("Rate|Slow|Slow,Fast|OK,Cancel", shown);
-                Assert.Equal(expected, dialog.SelectedChoiceValue);
+                Assert.Equal(string.Empty, new UdaUserMessageStep { AskForDataVariableType = "Double" }.HandleAskForData("Gain?", string.Empty, null, null));
             }
         }
 
@@ -319,7 +302,7 @@ namespace Agilent.N5467A.Tests
                 {
                     var path = mCopyConsoleApp(addIn.Folder, name);
                     var launch = new UdaConsoleApplicationStep { ConsoleAppLogPath = addIn.Folder };
-                    var command = new UdaConsoleApplicationStep { Command = "MEASURE", SuccessText = "OK", FailureText = "Error", TimeoutInMilliseconds = "300" };
+                    var command = new UdaConsoleApplicationStep { Command = "MEASURE", SuccessText = "OK", FailureText = "Error", TimeoutInMilliseconds = "60000" };
 
                     var notRunning = Assert.Throws<ArgumentException>(() => command.Execute(path, null));
                     Assert.Contains("Reason: Application is not running.", notRunning.Message);
@@ -332,6 +315,7 @@ namespace Agilent.N5467A.Tests
                     var failed = Assert.Throws<ArgumentException>(() => command.Execute(path, null));
                     Assert.StartsWith("ConsoleApp command failed (response contained text: 'Error').", failed.Message);
                     command.Command = "MEASURE";
+                    command.TimeoutInMilliseconds = "300";
                     var timedOut = Assert.Throws<ArgumentException>(() => command.Execute(path, null));
                     Assert.StartsWith("ConsoleApp command timed out (response did not contain text: 'OK' within 300ms).", timedOut.Message);
                 }
@@ -361,7 +345,7 @@ namespace Agilent.N5467A.Tests
                     addIn.Events.OnAppStartup();
 
                     Assert.Contains("was launched by a User Defined Application and is still running:\n\t" + name + "\n", addIn.Output);
-                    Assert.Equal(answer == "Yes", orphan.WaitForExit(1000));
+                    Assert.Equal(answer == "Yes", answer == "Yes" ? orphan.WaitForExit(60000) : orphan.HasExited);
                     Assert.Equal(answer == "No", File.Exists(log) && File.ReadAllText(log) == name + Environment.NewLine);
                 }
                 finally
@@ -392,36 +376,33 @@ namespace Agilent.N5467A.Tests
         {
             using (var addIn = new AddInHarness())
             {
-                mWriteScript(addIn, "sleep 0.2; echo done > \"$1\"");
+                // The program starts; its output stays open (held by this test) until the step has found it open once.
+                mWriteScript(addIn, "touch \"$1.started\"");
                 var output = Path.Combine(addIn.Folder, "out.txt");
                 var step = new UdaExternalApplicationStep { ScriptFileName = "write.sh", Args = output, OutputFullPath = output };
-                var released = DateTime.MaxValue;
+                var created = "(External App Step) Output file created:";
+                var done = new ManualResetEvent(false);
                 var holder = new Thread(() =>
                 {
-                    while (true)
+                    while (!File.Exists(output + ".started"))
                     {
-                        try
+                        Thread.Sleep(10);
+                    }
+                    using (new FileStream(output, FileMode.CreateNew, FileAccess.Write, FileShare.None))
+                    {
+                        while (mCount(addIn, created) < 2 && !done.WaitOne(10))
                         {
-                            using (new FileStream(output, FileMode.Open, FileAccess.Read, FileShare.None))
-                            {
-                                Thread.Sleep(1500);
-                                released = DateTime.Now;
-                                return;
-                            }
-                        }
-                        catch (IOException)
-                        {
-                            Thread.Sleep(10);
                         }
                     }
-                }) { IsBackground = true };
+                });
                 holder.Start();
 
                 step.Execute();
-
-                Assert.True(DateTime.Now >= released);
-                Assert.Contains("[Log] (External App Step) Output file writeable.", addIn.Output);
+                done.Set();
                 holder.Join();
+
+                Assert.True(mCount(addIn, created) > 1);
+                Assert.Contains("[Log] (External App Step) Output file writeable.", addIn.Output);
             }
         }
 

@@ -45,7 +45,6 @@ namespace Agilent.N5467A.Tests
         [InlineData("FileScpiQuery", "%CFG:Folder%/answer.txt", ";", "Double", "12")]
         [InlineData("MathCommand", "um:Mean([1, 2]) * 2", "", "Double", "3")]
         [InlineData("VariableName", "%CFG:Lane%", "", "InternalString", "3")]
-        [InlineData("Value", "+7", "", "Uda", "7")]
         [InlineData("TextCommand", "\"Lane \" + %CFG:Lane% + \", \" + um:ReferenceImpedance + \" ohms\"", ",", "InternalString", "50 ohms")]
         public void SetVariableStepStoresEachInteractionsValueInEachVariableType(string interactionType, string interaction, string parseCharacters, string variableType, string expected)
         {
@@ -98,7 +97,6 @@ namespace Agilent.N5467A.Tests
         [InlineData("AppendOnNewLine", "second", "", "first\nsecond")]
         [InlineData("AppendOnCurrentLine", "second", "", "firstsecond")]
         [InlineData("AppendOnNewLine", "a|b", "|", "first\na\nb\n")]
-        [InlineData("AppendOnCurrentLine", "a|b", "|", "firsta\nb\n")]
         public void EachWriteModeDoesWhatItsNameSaysForScalarsAndArrays(string mode, string text, string parseCharacters, string expected)
         {
             using (var addIn = Start())

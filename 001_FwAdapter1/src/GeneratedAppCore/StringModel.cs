@@ -99,16 +99,19 @@ namespace Agilent.N5467A.GeneratedAppCore
         // A text that is not an expression (a word, a sentence) does not evaluate: it stays text.
         private static bool mTryEvaluate(string expression, IFwEvaluator evaluator, out double value)
         {
+            value = double.NaN;
             try
             {
                 value = evaluator.Evaluate(expression);
                 return true;
             }
-            catch (Exception e) when (e is FormatException || e is ArgumentException)
+            catch (FormatException)
             {
-                value = double.NaN;
-                return false;
             }
+            catch (ArgumentException)
+            {
+            }
+            return false;
         }
 
         private static List<string> mSplitTerms(string text)

@@ -108,7 +108,7 @@ namespace Agilent.N5467A.GeneratedAppCore
                 {
                     property.SetValue(target, mMakeValue(property.PropertyType, child), null);
                 }
-                catch (Exception e) when (e is FormatException || e is OverflowException || e is ArgumentException || e is TargetInvocationException)
+                catch (Exception e)
                 {
                     var cause = e is TargetInvocationException && e.InnerException != null ? e.InnerException : e;
                     throw new ArgumentException("Cannot set " + target.GetType().Name + "." + property.Name + " to '" + child.Value + "': " + cause.Message, cause);
@@ -135,10 +135,6 @@ namespace Agilent.N5467A.GeneratedAppCore
             if (type == typeof(long))
             {
                 return long.Parse(text, CultureInfo.InvariantCulture);
-            }
-            if (type == typeof(double))
-            {
-                return double.Parse(text, NumberStyles.Float, CultureInfo.InvariantCulture);
             }
             if (type.IsEnum)
             {
