@@ -617,7 +617,7 @@ namespace AgtAppUtilClass
             {
                 if (sParentDialog == null)
                 {
-                    var form = new Form { Text = "Infiniium framework stand-in", ShowInTaskbar = false };
+                    var form = new Form { Text = "Infiniium framework stand-in", ShowInTaskbar = false, Bounds = Screen.PrimaryScreen.WorkingArea };
                     IntPtr handle = form.Handle;
                     sParentDialog = form;
                 }
