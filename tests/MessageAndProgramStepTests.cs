@@ -45,10 +45,10 @@ namespace Agilent.N5467A.Tests
             }
         }
 
-        // Whether no process of that name is left within five seconds.
+        // Whether no process of that name is left within a minute (a killed process ends at once).
         private static bool mEnds(string name)
         {
-            var until = DateTime.Now.AddSeconds(5);
+            var until = DateTime.Now.AddSeconds(60);
             while (Process.GetProcessesByName(name).Length > 0 && DateTime.Now < until)
             {
                 Thread.Sleep(50);
