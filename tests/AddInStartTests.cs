@@ -45,6 +45,7 @@ namespace Agilent.N5467A.Tests
                 addIn.Events.OnStartingTestGroup("User Defined", 1);
                 Assert.True(Utils.UserDefinedApp);
                 addIn.Events.OnStartingTestGroup("Other", 2);
+                addIn.Events.OnStartingTestGroup("No Steps", 3);
                 addIn.Events.OnUserDefinedTestGroupEnded();
                 addIn.Events.OnRunEnded();
                 addIn.Events.OnAppExit();
@@ -53,6 +54,15 @@ namespace Agilent.N5467A.Tests
                 Assert.Equal(
                     "[Info] user defined starts|[Info] other starts|[Info] user defined ended",
                     string.Join("|", addIn.Output.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries)));
+            }
+            using (var addIn = new AddInHarness("Fsl14"))
+            {
+                addIn.Events.OnAppStarted();
+                addIn.Events.OnStartingTestGroup("User Defined", 1);
+                addIn.Events.OnUserDefinedTestGroupEnded();
+
+                Assert.False(Utils.UserDefinedApp);
+                Assert.Equal(string.Empty, addIn.Output);
             }
         }
 

@@ -98,6 +98,7 @@ namespace Agilent.N5467A.Tests
             Assert.Equal("lib:f(Double,Double[],Double)", info.Signature);
             Assert.Equal("lib:f(System.Double,System.Double[],System.Double)", info.ToString());
             Assert.False(info.ArgumentError);
+            Assert.Contains(new UdaFunctionInfo("lib", "f", "2,[3],z"), new HashSet<UdaFunctionInfo> { info });
 
             Assert.Throws<ArgumentException>(() => info.GetScalarParameter(1));
             Assert.Throws<ArgumentException>(() => info.GetArrayParameter(0));

@@ -126,10 +126,11 @@ namespace Agilent.N5467A.FwAdapter1
                     AgtAppUtilClass.Utils.UserDefinedApp = true;
  				}
 
-				// If we should be running: Execute steps for this test group.
-				if (sRunState == UserDefinedGroupRunState.Started)
+				// If we should be running: Execute steps for this test group, if run.xml has any.
+				TestStep groupSteps;
+				if (sRunState == UserDefinedGroupRunState.Started && mOnStartingTestGroupSteps.TryGetValue(testGroupName, out groupSteps))
 				{
-					mExecuteStepContainerRecursive(mOnStartingTestGroupSteps[testGroupName] as TestStepContainer);
+					mExecuteStepContainerRecursive(groupSteps as TestStepContainer);
 				}
 			}
 		}
@@ -163,7 +164,10 @@ namespace Agilent.N5467A.FwAdapter1
 				AgtAppUtilClass.Utils.UserDefinedApp = false;
 				sRunState = UserDefinedGroupRunState.Ended;
 
-				mExecuteStepContainerRecursive(mOnUserDefinedGroupStepsEnded as TestStepContainer);
+				if (mOnUserDefinedGroupStepsEnded != null)
+				{
+					mExecuteStepContainerRecursive(mOnUserDefinedGroupStepsEnded as TestStepContainer);
+				}
 			}
 		}
 

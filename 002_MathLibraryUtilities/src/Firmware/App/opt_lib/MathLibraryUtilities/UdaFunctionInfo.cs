@@ -183,7 +183,10 @@ namespace Agilent.N5467A.MathLibraryUtilities
         {
             int result = mFunctionName != null ? mFunctionName.GetHashCode() : 0;
             result = (result * 397) ^ (LibraryId != null ? LibraryId.GetHashCode() : 0);
-            result = (result * 397) ^ (mParameterTypes != null ? mParameterTypes.GetHashCode() : 0);
+            foreach (Type parameterType in mParameterTypes)
+            {
+                result = (result * 397) ^ parameterType.GetHashCode();
+            }
             return result;
         }
 
