@@ -274,7 +274,7 @@ namespace Agilent.N5467A.Tests
 
                     RunGroup(addIn);
 
-                    var log = Path.Combine(appFolder, UdaConsoleApplicationStep.CosoleAppLogFileName);
+                    var log = Path.Combine(appFolder, UdaConsoleApplicationStep.ConsoleAppLogFileName);
                     Assert.Equal(name + Environment.NewLine, File.ReadAllText(log));
                     Assert.Single(Process.GetProcessesByName(name));
                     addIn.Answer("Yes\n");
@@ -338,7 +338,7 @@ namespace Agilent.N5467A.Tests
                 try
                 {
                     orphan.Start();
-                    var log = Path.Combine(addIn.Folder, UdaConsoleApplicationStep.CosoleAppLogFileName);
+                    var log = Path.Combine(addIn.Folder, UdaConsoleApplicationStep.ConsoleAppLogFileName);
                     File.WriteAllLines(log, new[] { "UdaEchoGone", name });
                     addIn.Answer(answer + "\n");
 

@@ -29,7 +29,7 @@ namespace Agilent.N5467A.FwAdapter1
     [Obfuscation(Exclude = true)]
     public class UdaConsoleApplicationStep : TestStep, IUdaConsoleApplicationStep
     {
-      public const string CosoleAppLogFileName = "ConsoleAppLaunchLog.txt";
+      public const string ConsoleAppLogFileName = "ConsoleAppLaunchLog.txt";
       private const Int32 SwMinimize = 6;
       public const Int32 TimeoutGranularity = 10;
       private string mConsoleAppLogPath = string.Empty;
@@ -219,7 +219,7 @@ namespace Agilent.N5467A.FwAdapter1
         StreamWriter writer = null;
         try
         {
-          var logFile = Path.Combine(ConsoleAppLogPath, CosoleAppLogFileName);
+          var logFile = Path.Combine(ConsoleAppLogPath, ConsoleAppLogFileName);
           if (!Directory.Exists(ConsoleAppLogPath))
           {
             Directory.CreateDirectory(ConsoleAppLogPath);
@@ -404,8 +404,8 @@ namespace Agilent.N5467A.FwAdapter1
               if (mNeedVerifySuccess())
               {
                 var isLaunchTimeout = String.IsNullOrEmpty(Command);
-                var str1 = isLaunchTimeout ? "launch" : "command";
-                var message = "ConsoleApp " + str1 + " timed out " +
+                var operation = isLaunchTimeout ? "launch" : "command";
+                var message = "ConsoleApp " + operation + " timed out " +
                               "(response did not contain text: '" +
                               SuccessText + "' within " +
                               mTimeoutInMilliseconds + "ms)." +
@@ -434,12 +434,12 @@ namespace Agilent.N5467A.FwAdapter1
       {
         //File of name 'ConsoleAppLaunchLog.txt'
         //Logs the name of every console app only after a successful launch ---
-        var logFile = Path.Combine(logFilePath, CosoleAppLogFileName);
+        var logFile = Path.Combine(logFilePath, ConsoleAppLogFileName);
         if (!File.Exists(logFile))
         {
           return;
         }
-        var orphanedConsoleAppName = new Collection<string>();
+        var orphanedConsoleAppNames = new Collection<string>();
         StreamReader sr = null;
         try
         {
@@ -450,7 +450,7 @@ namespace Agilent.N5467A.FwAdapter1
             var processes = Process.GetProcessesByName(consoleAppName); //<-- verify if its currently running.
             foreach (var process in processes)
             {
-              orphanedConsoleAppName.Add(process.ProcessName);
+              orphanedConsoleAppNames.Add(process.ProcessName);
             }
           }
           sr.Close();
@@ -463,15 +463,15 @@ namespace Agilent.N5467A.FwAdapter1
         }
 
         var bDeleteLog = true;
-        if (orphanedConsoleAppName.Count > 0)
+        if (orphanedConsoleAppNames.Count > 0)
         {
           StreamWriter sw = null;
           try
           {
             sw = new StreamWriter(logFile);
-            foreach (var proccess in orphanedConsoleAppName)
+            foreach (var processName in orphanedConsoleAppNames)
             {
-              sw.WriteLine(proccess);
+              sw.WriteLine(processName);
             }
           }
           finally
@@ -479,7 +479,7 @@ namespace Agilent.N5467A.FwAdapter1
             if (sw != null)
               sw.Close();
           }
-          bDeleteLog = mPromptDeleteOrphanedConsoleApps(orphanedConsoleAppName);
+          bDeleteLog = mPromptDeleteOrphanedConsoleApps(orphanedConsoleAppNames);
         }
 
         if (bDeleteLog)
@@ -668,8 +668,8 @@ namespace Agilent.N5467A.FwAdapter1
         string retVal;
         try
         {
-          var iFwSicl = ClassConverters.ToFwType(siclAdapter);
-          retVal = Adapter.ExecuteDynamicFwCall("MakeFileTransferScpiCommand", new object[] {iFwSicl})[0].ToString();
+          var fwSicl = ClassConverters.ToFwType(siclAdapter);
+          retVal = Adapter.ExecuteDynamicFwCall("MakeFileTransferScpiCommand", new object[] {fwSicl})[0].ToString();
         }
         catch (NotImplementedException)
         {
@@ -684,8 +684,8 @@ namespace Agilent.N5467A.FwAdapter1
         string retVal;
         try
         {
-          var iFwSicl = ClassConverters.ToFwType(siclAdapter);
-          retVal = Adapter.ExecuteDynamicFwCall("MakeFileTransferDestinationPath", new object[] {iFwSicl})[0].ToString();
+          var fwSicl = ClassConverters.ToFwType(siclAdapter);
+          retVal = Adapter.ExecuteDynamicFwCall("MakeFileTransferDestinationPath", new object[] {fwSicl})[0].ToString();
         }
         catch (NotImplementedException)
         {
@@ -700,8 +700,8 @@ namespace Agilent.N5467A.FwAdapter1
         string retVal;
         try
         {
-          var iFwSicl = ClassConverters.ToFwType(siclAdapter);
-          retVal = Adapter.ExecuteDynamicFwCall("MakeFileTransferScpiQuery", new object[] {iFwSicl})[0].ToString();
+          var fwSicl = ClassConverters.ToFwType(siclAdapter);
+          retVal = Adapter.ExecuteDynamicFwCall("MakeFileTransferScpiQuery", new object[] {fwSicl})[0].ToString();
         }
         catch (NotImplementedException)
         {
@@ -806,8 +806,8 @@ namespace Agilent.N5467A.FwAdapter1
         Boolean retVal;
         try
         {
-          var iFwSicl = ClassConverters.ToFwType(siclAdapter);
-          object[] returnObjects = Adapter.ExecuteDynamicFwCall("DetermineProfileCompatibility", new object[] {iFwSicl});
+          var fwSicl = ClassConverters.ToFwType(siclAdapter);
+          object[] returnObjects = Adapter.ExecuteDynamicFwCall("DetermineProfileCompatibility", new object[] {fwSicl});
           retVal = Boolean.Parse(returnObjects[0].ToString());
           errorMessage = returnObjects[1].ToString();
         }

@@ -65,9 +65,9 @@ namespace Agilent.N5467A.FwAdapter1
 				return ProjectAccess.ReadWrite;
 			}
 
-			Version mindAppVersion = sModel.GetMinimumCompatibleAddInVersion();
+			Version minAppVersion = sModel.GetMinimumCompatibleAddInVersion();
 
-			return appVersion < mindAppVersion ? ProjectAccess.ReadOnly : ProjectAccess.ReadWrite;
+			return appVersion < minAppVersion ? ProjectAccess.ReadOnly : ProjectAccess.ReadWrite;
 		}
 
 		[System.Security.Permissions.EnvironmentPermissionAttribute(
@@ -86,9 +86,9 @@ namespace Agilent.N5467A.FwAdapter1
 				return ProjectAccess.ReadOnly;
 			}
 
-			Version mindAppVersion = sModel.GetMinimumCompatibleAddInVersion();
+			Version minAppVersion = sModel.GetMinimumCompatibleAddInVersion();
 
-			return addInVersion < mindAppVersion ? ProjectAccess.ReadOnly : ProjectAccess.ReadWrite;
+			return addInVersion < minAppVersion ? ProjectAccess.ReadOnly : ProjectAccess.ReadWrite;
 		}
 
 		[System.Security.Permissions.EnvironmentPermissionAttribute(
@@ -189,12 +189,12 @@ namespace Agilent.N5467A.FwAdapter1
 
 		private void mProcessRunFile(GeneratedProductType buildProductType)
 		{
-			string uadDir = buildProductType == GeneratedProductType.Fsl14
+			string udaDir = buildProductType == GeneratedProductType.Fsl14
 				? Settings.GetInstance().ApplicationDataUdaDir
 				: Settings.GetInstance().ProgramFilesAppDir;
 
 			// Open up the run.xml file
-			string path = Path.Combine(uadDir, "config");
+			string path = Path.Combine(udaDir, "config");
 			path = Path.Combine(path, "run.xml");
 
 			if (!File.Exists(path))

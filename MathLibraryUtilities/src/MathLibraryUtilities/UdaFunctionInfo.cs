@@ -318,9 +318,9 @@ namespace Agilent.N5467A.MathLibraryUtilities
             if (ReferenceEquals(null, other)) return false;
             if (ReferenceEquals(this, other)) return true;
 
-            var c = mParameterTypesAreEqual(mParameterTypes, other.mParameterTypes);
+            var parameterTypesAreEqual = mParameterTypesAreEqual(mParameterTypes, other.mParameterTypes);
 
-            return Equals(other.mFunctionName, mFunctionName) && Equals(other.LibraryId, LibraryId) && c;
+            return Equals(other.mFunctionName, mFunctionName) && Equals(other.LibraryId, LibraryId) && parameterTypesAreEqual;
         }
 
         public void SetSignatureError()

@@ -25,17 +25,17 @@ namespace Agilent.N5467A.MathLibraryUtilities
                 {
                     if (mIsConformingProperty(propertyInfo))
                     {
-                        var bg = string.Empty;
+                        var valueDescription = string.Empty;
                         var attributes = propertyInfo.GetCustomAttributes(typeof(UdaUserPropertyAttribute), false);
                         if (attributes.Length > 0)
                         {
-                            var eca = attributes[0] as UdaUserPropertyAttribute;
-                            if (eca != null)
+                            var attribute = attributes[0] as UdaUserPropertyAttribute;
+                            if (attribute != null)
                             {
-                                bg = eca.ValueDescription;
+                                valueDescription = attribute.ValueDescription;
                             }
                         }
-                        var info = new UdaPropertyInfo(mLibraryId, propertyInfo.Name, propertyInfo.PropertyType,bg); 
+                        var info = new UdaPropertyInfo(mLibraryId, propertyInfo.Name, propertyInfo.PropertyType,valueDescription); 
                         mUdaPropertyInfoToPropertyInfoDict[info] = propertyInfo;
                     }
                 }
@@ -51,11 +51,11 @@ namespace Agilent.N5467A.MathLibraryUtilities
                         var attributes = methodInfo.GetCustomAttributes(typeof(UdaUserFunctionAttribute), false);
                         if (attributes.Length > 0)
                         {
-                            var eca = attributes[0] as UdaUserFunctionAttribute;
-                            if (eca != null)
+                            var attribute = attributes[0] as UdaUserFunctionAttribute;
+                            if (attribute != null)
                             {
-                                returnValueDescription = eca.ReturnValueDescription;
-                                parameterDescriptions = eca.ParameterDescriptions;
+                                returnValueDescription = attribute.ReturnValueDescription;
+                                parameterDescriptions = attribute.ParameterDescriptions;
                             }
                         }
                         var info = new UdaFunctionInfo(mLibraryId, methodInfo.Name, parameterTypes,returnValueDescription, parameterDescriptions);
@@ -189,9 +189,9 @@ namespace Agilent.N5467A.MathLibraryUtilities
                 return false;
             }
 
-            foreach (var pp in methodInfo.GetParameters())
+            foreach (var parameter in methodInfo.GetParameters())
             {
-                if (pp.ParameterType != typeof(double) && pp.ParameterType != typeof(double[]))
+                if (parameter.ParameterType != typeof(double) && parameter.ParameterType != typeof(double[]))
                 {
                     return false;
                 }
@@ -201,12 +201,12 @@ namespace Agilent.N5467A.MathLibraryUtilities
 
         private static Collection<Type> mGetParameterTypes(MethodInfo info)
         {
-            Collection<Type> nts = new Collection<Type>();
-            foreach (var pp in info.GetParameters())
+            Collection<Type> parameterTypes = new Collection<Type>();
+            foreach (var parameter in info.GetParameters())
             {
-                nts.Add(pp.ParameterType);
+                parameterTypes.Add(parameter.ParameterType);
             }
-            return nts;
+            return parameterTypes;
         }
 
         #endregion

@@ -2,13 +2,13 @@ namespace Agilent.N5467A.FwAdapter1.Classes
 {
 	using Agilent.N5467A.FrameworkApi;
 	using Agilent.N5467A.FrameworkApi.Framework;
-	using tellArgs = Agilent.Infiniium.AppFW.Basics.TellArgs;
+	using FwTellArgs = Agilent.Infiniium.AppFW.Basics.TellArgs;
 
 	public class TellArgsAdapter : IFwTellArgsAdapter
 	{
-		private readonly tellArgs mFwObject;
+		private readonly FwTellArgs mFwObject;
 
-		public TellArgsAdapter(tellArgs fwObject)
+		public TellArgsAdapter(FwTellArgs fwObject)
 		{
 			this.mFwObject = fwObject;
 		}

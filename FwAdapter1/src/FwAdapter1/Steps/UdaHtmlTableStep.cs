@@ -100,11 +100,11 @@ namespace Agilent.N5467A.FwAdapter1.Steps
         first = false;
       }
 
-      string s0 = mTable.HeaderRow.Columns.Length == 1 ? string.Empty : "s";
-      string s1 = mTable.Rows.Length == 1 ? string.Empty : "s";
+      string columnsSuffix = mTable.HeaderRow.Columns.Length == 1 ? string.Empty : "s";
+      string rowsSuffix = mTable.Rows.Length == 1 ? string.Empty : "s";
 
-      string retVal = mTable.HeaderRow.Columns.Length + " column" + s0 + ", ";
-      retVal += mTable.Rows.Length + " data row" + s1;
+      string retVal = mTable.HeaderRow.Columns.Length + " column" + columnsSuffix + ", ";
+      retVal += mTable.Rows.Length + " data row" + rowsSuffix;
 
       if (mTable.Rows.Length == 0)
       {

@@ -137,7 +137,7 @@ namespace Agilent.N5467A.FwAdapter1.Steps
 					fileName = "transferred" + TransferSuffix + Path.GetExtension(fileName);
 					var destinationFullPath = Path.Combine(destinationDir, fileName);
 
-					var transferer = new FileTranferer();
+					var transferer = new FileTransferer();
 					transferer.Execute(io, scpiCommand, sourceFullPath, destinationFullPath, (int)Timeout);
 
 					fullPath = destinationDir;
@@ -155,7 +155,7 @@ namespace Agilent.N5467A.FwAdapter1.Steps
             return scpiPrefix + " '" + fullPath + "'";
         }
 
-		private class FileTranferer
+		private class FileTransferer
 		{
 			internal void Execute(AgtAppUtilClass.Sicl io, string scpi, string sourceFullPath, string destinationFullPath, int timeoutInMilliSeconds)
 			{

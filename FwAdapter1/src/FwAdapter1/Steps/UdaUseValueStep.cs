@@ -32,7 +32,7 @@ namespace Agilent.N5467A.FwAdapter1.Steps
         /// Calling this for an execute is needed, but you do not want to skip the setup in ImplementPerformStep.
         /// </summary>
         public abstract string DoExecute(string debugRunMessage, string scalarResult,
-                                         double[] doubleDoubleArrayResult, string[] stringArrayResult);
+                                         double[] doubleArrayResult, string[] stringArrayResult);
 
         #endregion
 
