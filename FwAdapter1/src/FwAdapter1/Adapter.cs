@@ -49,8 +49,7 @@ namespace Agilent.N5467A.FwAdapter1
 		{
 			get
 			{
-				string ret = typeof(Steps.UdaAbortStep).Namespace;
-				return ret;
+				return typeof(Steps.UdaAbortStep).Namespace;
 			}
 		}
 
@@ -70,8 +69,7 @@ namespace Agilent.N5467A.FwAdapter1
 
 		internal static object[] ExecuteDynamicFwCall(string propertyOrMethodName)
 		{
-			object[] ret = ExecuteDynamicFwCall(propertyOrMethodName, new object[] { });
-			return ret;
+			return ExecuteDynamicFwCall(propertyOrMethodName, new object[] { });
 		}
 
 		internal static object[] ExecuteDynamicFwCall(string propertyOrMethodName, object[] args)

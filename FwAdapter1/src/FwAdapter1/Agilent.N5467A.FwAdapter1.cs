@@ -297,8 +297,7 @@ namespace Agilent.N5467A.FwAdapter1
 
       private Boolean mNeedVerifyResult()
       {
-        var needVerifyResult = mNeedVerifySuccess() || mNeedVerifyFailure();
-        return needVerifyResult;
+        return mNeedVerifySuccess() || mNeedVerifyFailure();
       }
 
       private Boolean mNeedVerifyFailure()
@@ -371,8 +370,7 @@ namespace Agilent.N5467A.FwAdapter1
         var start = DateTime.Now;
         while (true)
         {
-          var currentTime = DateTime.Now;
-          var time = currentTime - start;
+          var time = DateTime.Now - start;
 
           if (mNeedVerifyFailure())
           {

@@ -250,8 +250,7 @@ namespace Agilent.N5467A.FwAdapter1
 
 			if(runEventNode != null)
 			{
-				var runEventStep = mGetRunEventStep(runEventNode);
-				return runEventStep;
+				return mGetRunEventStep(runEventNode);
 			}
 
 			return null;
@@ -269,9 +268,7 @@ namespace Agilent.N5467A.FwAdapter1
 					if (child.Name == "Step")
 					{
 						var stepType = child.GetAttribute("xsi:type");
-						var runEventStep = TestStep.MakeStepFromXml(stepType, child, Framework.UdaStepNamespace);
-
-						return runEventStep;
+						return TestStep.MakeStepFromXml(stepType, child, Framework.UdaStepNamespace);
 					}
 				}
 			}

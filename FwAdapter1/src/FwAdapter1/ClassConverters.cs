@@ -125,7 +125,7 @@ namespace Agilent.N5467A.FwAdapter1
 
         public static SiclDevice ToFwType(this IFwSiclDeviceAdapter fwSiclDeviceAdapter)
         {
-            var fwSiclDevice = new SiclDevice
+            return new SiclDevice
                                    {
                                        Address = fwSiclDeviceAdapter.Address,
                                        DeviceName = fwSiclDeviceAdapter.DeviceName,
@@ -135,18 +135,16 @@ namespace Agilent.N5467A.FwAdapter1
                                        NoErrString = fwSiclDeviceAdapter.NoErrString,
                                        ConnectionMethod = EnumConverters.ToFwType(fwSiclDeviceAdapter.ConnectionMethod),
                                    };
-            return fwSiclDevice;
         }
 
 
         public static TestStepLib.Choice ToFwType(IFwChoiceAdapter fwChoiceAdapter)
         {
-            var fwChoice = new TestStepLib.Choice()
+            return new TestStepLib.Choice()
                 {
                     Name = fwChoiceAdapter.Name,
                     Value = fwChoiceAdapter.Value,
                 };
-            return fwChoice;
         }
 
         public static OneOfNCombo ToFwType(IFwOneOfNComboAdapter fwOneOfNComboAdapter)
@@ -157,14 +155,12 @@ namespace Agilent.N5467A.FwAdapter1
             }
             var fwChoices = from c in fwOneOfNComboAdapter.Choices
                             select new TestStepLib.Choice() { Name = c.Name, Value = c.Value };
-            var result = new OneOfNCombo()
+            return new OneOfNCombo()
                              {
                                  LabelString = fwOneOfNComboAdapter.LabelString,
                                  Choices = fwChoices.ToArray(),
                                  CanEdit = fwOneOfNComboAdapter.CanEdit,
                              };
-
-            return result;
         }
 
 

@@ -28,9 +28,7 @@ namespace Agilent.N5467A.FwAdapter1
         public IFwTellArgsAdapter MakeTellArgsAdapter()
         {
             var wrappedInstance = new TellArgs();
-            var udaInstance = new TellArgsAdapter(wrappedInstance);
-
-            return udaInstance;
+            return new TellArgsAdapter(wrappedInstance);
         }
 
         /// <summary>
@@ -48,9 +46,7 @@ namespace Agilent.N5467A.FwAdapter1
         public IFwUserResponsePairAdapter MakeUserResponsePairAdapter(System.Windows.Forms.DialogResult dr, string data)
         {
             var wrappedInstance = new UserMsg.UserResponsePair(dr, data);
-            var udaInstance = new UserResponsePairAdapter(wrappedInstance);
-
-            return udaInstance;
+            return new UserResponsePairAdapter(wrappedInstance);
         }
 
         /// <summary>
@@ -62,9 +58,7 @@ namespace Agilent.N5467A.FwAdapter1
         public IFwAskForDataArgsAdapter MakeAskForDataArgsAdapter()
         {
             var wrappedInstance = new AskForDataArgs();
-            var udaInstance = new AskForDataArgsAdapter(wrappedInstance);
-
-            return udaInstance;
+            return new AskForDataArgsAdapter(wrappedInstance);
         }
 
         /// <summary>
@@ -76,9 +70,7 @@ namespace Agilent.N5467A.FwAdapter1
         public IFwMessageEventArgsAdapter MakeMessageEventArgsAdapter()
         {
             var wrappedInstance = new MessageEventArgs();
-            var udaInstance = new MessageEventArgsAdapter(wrappedInstance);
-
-            return udaInstance;
+            return new MessageEventArgsAdapter(wrappedInstance);
         }
 
         /// <summary>
@@ -90,9 +82,7 @@ namespace Agilent.N5467A.FwAdapter1
         public IFwUserMsgDlgAdapter MakeUserMsgDlgAdapter()
         {
             var wrappedInstance = new UserMsgDlg();
-            var udaInstance = new UserMsgDlgAdapter(wrappedInstance);
-
-            return udaInstance;
+            return new UserMsgDlgAdapter(wrappedInstance);
         }
 
         /// <summary>
@@ -104,9 +94,7 @@ namespace Agilent.N5467A.FwAdapter1
         public IFwDataInputDlgAdapter MakeDataInputDlgAdapter()
         {
             var wrappedInstance = new DataInputDlg();
-            var udaInstance = new DataInputDlgAdapter(wrappedInstance);
-
-            return udaInstance;
+            return new DataInputDlgAdapter(wrappedInstance);
         }
 
         /// <summary>
@@ -116,8 +104,7 @@ namespace Agilent.N5467A.FwAdapter1
         /// <returns>The instance on which to call actual API object methods and properties. </returns>
         public IUdaPauseStep MakeUdaPauseStep()
         {
-            var wrappedInstance = new UdaPauseStep();
-            return wrappedInstance;
+            return new UdaPauseStep();
         }
 
         /// <summary>
@@ -127,8 +114,7 @@ namespace Agilent.N5467A.FwAdapter1
         /// <returns>The instance on which to call actual API object methods and properties. </returns>
         public IUdaDefaultSetupStep MakeUdaDefaultSetupStep()
         {
-            var wrappedInstance = new UdaDefaultSetupStep();
-            return wrappedInstance;
+            return new UdaDefaultSetupStep();
         }
 
         /// <summary>
@@ -138,8 +124,7 @@ namespace Agilent.N5467A.FwAdapter1
         /// <returns>The instance on which to call actual API object methods and properties. </returns>
         public IUdaGetScpiErrorStep MakeUdaGetScpiErrorStep()
         {
-            var wrappedInstance = new UdaGetScpiErrorStep();
-            return wrappedInstance;
+            return new UdaGetScpiErrorStep();
         }
 
         /// <summary>
@@ -149,8 +134,7 @@ namespace Agilent.N5467A.FwAdapter1
         /// <returns>The instance on which to call actual API object methods and properties. </returns>
         public IUdaQueryStep MakeUdaQueryStep()
         {
-            var wrappedInstance = new UdaQueryStep();
-            return wrappedInstance;
+            return new UdaQueryStep();
         }
 
         /// <summary>
@@ -160,8 +144,7 @@ namespace Agilent.N5467A.FwAdapter1
         /// <returns>The instance on which to call actual API object methods and properties. </returns>
         public IUdaAbortStep MakeUdaAbortStep()
         {
-            var wrappedInstance = new UdaAbortStep();
-            return wrappedInstance;
+            return new UdaAbortStep();
         }
 
         /// <summary>
@@ -171,8 +154,7 @@ namespace Agilent.N5467A.FwAdapter1
         /// <returns>The instance on which to call actual API object methods and properties. </returns>
         public IUdaCommandFileStep MakeUdaCommandFileStep()
         {
-            var wrappedInstance = new UdaCommandFileStep();
-            return wrappedInstance;
+            return new UdaCommandFileStep();
         }
 
         /// <summary>
@@ -182,8 +164,7 @@ namespace Agilent.N5467A.FwAdapter1
         /// <returns>The instance on which to call actual API object methods and properties. </returns>
         public IUdaTransferFileStep MakeUdaTransferFileStep()
         {
-            var wrappedInstance = new UdaTransferFileStep();
-            return wrappedInstance;
+            return new UdaTransferFileStep();
         }
 
         /// <summary>
@@ -193,8 +174,7 @@ namespace Agilent.N5467A.FwAdapter1
         /// <returns>The instance on which to call actual API object methods and properties. </returns>
         public IUdaCommandStep MakeUdaCommandStep()
         {
-            var wrappedInstance = new UdaCommandStep();
-            return wrappedInstance;
+            return new UdaCommandStep();
         }
 
         /// <summary>
@@ -204,8 +184,7 @@ namespace Agilent.N5467A.FwAdapter1
         /// <returns>The instance on which to call actual API object methods and properties. </returns>
         public IUdaHtmlTableStep MakeUdaHtmlTableStep()
         {
-            var wrappedInstance = new UdaHtmlTableStep();
-            return wrappedInstance;
+            return new UdaHtmlTableStep();
         }
 
         /// <summary>
@@ -215,8 +194,7 @@ namespace Agilent.N5467A.FwAdapter1
         /// <returns>The instance on which to call actual API object methods and properties. </returns>
         public IUdaLoadFileStep MakeUdaLoadFileStep()
         {
-            var wrappedInstance = new UdaLoadFileStep();
-            return wrappedInstance;
+            return new UdaLoadFileStep();
         }
 
         /// <summary>
@@ -226,8 +204,7 @@ namespace Agilent.N5467A.FwAdapter1
         /// <returns>The instance on which to call actual API object methods and properties. </returns>
         public IUdaConsoleApplicationStep MakeUdaConsoleApplicationStep()
         {
-            var wrappedInstance = new UdaConsoleApplicationStep();
-            return wrappedInstance;
+            return new UdaConsoleApplicationStep();
         }
 
         /// <summary>
@@ -237,8 +214,7 @@ namespace Agilent.N5467A.FwAdapter1
         /// <returns>The instance on which to call actual API object methods and properties. </returns>
         public IUdaExternalApplicationStep MakeUdaExternalApplicationStep()
         {
-            var wrappedInstance = new UdaExternalApplicationStep();
-            return wrappedInstance;
+            return new UdaExternalApplicationStep();
         }
 
         /// <summary>
@@ -248,8 +224,7 @@ namespace Agilent.N5467A.FwAdapter1
         /// <returns>The instance on which to call actual API object methods and properties. </returns>
         public IUdaFinalResultStep MakeUdaFinalResultStep()
         {
-            var wrappedInstance = new UdaFinalResultStep();
-            return wrappedInstance;
+            return new UdaFinalResultStep();
         }
 
         /// <summary>
@@ -259,8 +234,7 @@ namespace Agilent.N5467A.FwAdapter1
         /// <returns>The instance on which to call actual API object methods and properties. </returns>
         public IUdaReportStep MakeUdaReportStep()
         {
-            var wrappedInstance = new UdaReportStep();
-            return wrappedInstance;
+            return new UdaReportStep();
         }
 
         /// <summary>
@@ -270,8 +244,7 @@ namespace Agilent.N5467A.FwAdapter1
         /// <returns>The instance on which to call actual API object methods and properties. </returns>
         public IUdaSetVariableStep MakeUdaSetVariableStep()
         {
-            var wrappedInstance = new UdaSetVariableStep();
-            return wrappedInstance;
+            return new UdaSetVariableStep();
         }
 
         /// <summary>
@@ -281,8 +254,7 @@ namespace Agilent.N5467A.FwAdapter1
         /// <returns>The instance on which to call actual API object methods and properties. </returns>
         public IUdaLowLevelApiCommandStep MakeUdaLowLevelApiCommandStep()
         {
-            var wrappedInstance = new UdaLowLevelApiCommandStep();
-            return wrappedInstance;
+            return new UdaLowLevelApiCommandStep();
         }
 
         /// <summary>
@@ -292,8 +264,7 @@ namespace Agilent.N5467A.FwAdapter1
         /// <returns>The instance on which to call actual API object methods and properties. </returns>
         public IUdaSleepStep MakeUdaSleepStep()
         {
-            var wrappedInstance = new UdaSleepStep();
-            return wrappedInstance;
+            return new UdaSleepStep();
         }
 
         /// <summary>
@@ -303,8 +274,7 @@ namespace Agilent.N5467A.FwAdapter1
         /// <returns>The instance on which to call actual API object methods and properties. </returns>
         public IUdaUserMessageStep MakeUdaUserMessageStep()
         {
-            var wrappedInstance = new UdaUserMessageStep();
-            return wrappedInstance;
+            return new UdaUserMessageStep();
         }
 
         /// <summary>
@@ -314,8 +284,7 @@ namespace Agilent.N5467A.FwAdapter1
         /// <returns>The instance on which to call actual API object methods and properties. </returns>
         public IUdaWriteFileStep MakeUdaWriteFileStep()
         {
-            var wrappedInstance = new UdaWriteFileStep();
-            return wrappedInstance;
+            return new UdaWriteFileStep();
         }
 
         /// <summary>
@@ -325,8 +294,7 @@ namespace Agilent.N5467A.FwAdapter1
         /// <returns>The instance on which to call actual API object methods and properties. </returns>
         public IUdaVerifyConditionStep MakeUdaVerifyConditionStep()
         {
-            var wrappedInstance = new UdaVerifyConditionStep();
-            return wrappedInstance;
+            return new UdaVerifyConditionStep();
         }
 
         /// <summary>
@@ -337,9 +305,7 @@ namespace Agilent.N5467A.FwAdapter1
         public IFwSiclDeviceAdapter MakeSiclDeviceAdapter()
         {
             var wrappedInstance = new SiclDevice();
-            var srmInstance = new SiclDeviceAdapter(wrappedInstance);
-
-            return srmInstance;
+            return new SiclDeviceAdapter(wrappedInstance);
         }
 
         /// <summary>
@@ -349,8 +315,7 @@ namespace Agilent.N5467A.FwAdapter1
         public IFwSiclAdapter MakeSiclAdapter(IFwSiclDeviceAdapter fwSiclDeviceAdapter)
         {
             var wrappedInstance = Sicl.Create(fwSiclDeviceAdapter.ToFwType());
-            var srmInstance = new SiclAdapter(wrappedInstance);
-            return srmInstance;
+            return new SiclAdapter(wrappedInstance);
         }
 
         /// <summary>
@@ -361,8 +326,7 @@ namespace Agilent.N5467A.FwAdapter1
         public IFwChoiceAdapter MakeChoiceAdapter()
         {
             var wrappedInstance = new Choice();
-            var srmInstance = new ChoiceAdapter(wrappedInstance);
-            return srmInstance;
+            return new ChoiceAdapter(wrappedInstance);
         }
 
         /// <summary>
@@ -373,8 +337,7 @@ namespace Agilent.N5467A.FwAdapter1
         public IFwOneOfNComboAdapter MakeOneOfNComboAdapter()
         {
             var wrappedInstance = new OneOfNCombo();
-            var srmInstance = new OneOfNComboAdapter(wrappedInstance);
-            return srmInstance;
+            return new OneOfNComboAdapter(wrappedInstance);
         }
         #endregion
     }

@@ -12,8 +12,7 @@ namespace Agilent.N5467A.FwAdapter1
     {
       get
       {
-        IoManagerAdapter retVal = new IoManagerAdapter();
-        return retVal;
+        return new IoManagerAdapter();
       }
     }
 
@@ -21,8 +20,7 @@ namespace Agilent.N5467A.FwAdapter1
     {
       get
       {
-        RunManagerAdapter retVal = new RunManagerAdapter();
-        return retVal;
+        return new RunManagerAdapter();
       }
     }
 
@@ -30,8 +28,7 @@ namespace Agilent.N5467A.FwAdapter1
     {
       get
       {
-        SettingsAdapter retVal = new SettingsAdapter();
-        return retVal;
+        return new SettingsAdapter();
       }
     }
 
@@ -39,8 +36,7 @@ namespace Agilent.N5467A.FwAdapter1
     {
       get
       {
-        EvaluatorAdapter retVal = new EvaluatorAdapter();
-        return retVal;
+        return new EvaluatorAdapter();
       }
     }
 
@@ -48,8 +44,7 @@ namespace Agilent.N5467A.FwAdapter1
     {
       get
       {
-        ConfigAdapter retVal = new ConfigAdapter();
-        return retVal;
+        return new ConfigAdapter();
       }
     }
 
@@ -57,8 +52,7 @@ namespace Agilent.N5467A.FwAdapter1
     {
       get
       {
-        AppInfoAdapter retVal = new AppInfoAdapter();
-        return retVal;
+        return new AppInfoAdapter();
       }
     }
 
@@ -66,8 +60,7 @@ namespace Agilent.N5467A.FwAdapter1
     {
       get
       {
-        HardwareProfileAdapter retVal = new HardwareProfileAdapter();
-        return retVal;
+        return new HardwareProfileAdapter();
       }
     }
   }

@@ -24,34 +24,29 @@ namespace Agilent.N5467A.FwAdapter1
   {
     public string TrimStart(string text, string prefix)
     {
-      string retString = StringUtils.TrimStart(text, prefix);
-      return retString;
+      return StringUtils.TrimStart(text, prefix);
     }
 
     public string TrimEnd(string text, string suffix)
     {
-      string retString = StringUtils.TrimEnd(text, suffix);
-      return retString;
+      return StringUtils.TrimEnd(text, suffix);
     }
 
     public string MessageTypeToString(EMsgType msgType)
     {
       Agilent.Infiniium.AppFW.Basics.EMsgType fwMsgType = EnumConverters.ToFwType(msgType);
-      string retMsgType = UserMsg.ToString(fwMsgType);
-      return retMsgType;
+      return UserMsg.ToString(fwMsgType);
     }
 
     public MessageBoxIcon MessageTypeToIcon(EMsgType msgType)
     {
       Agilent.Infiniium.AppFW.Basics.EMsgType fwMsgType = EnumConverters.ToFwType(msgType);
-      MessageBoxIcon retMBIcon = UserMsg.ToIcon(fwMsgType);
-      return retMBIcon;
+      return UserMsg.ToIcon(fwMsgType);
     }
 
     public List<string> ReadFileIntoList(string fullPath)
     {
-      List<string> retVal = FileUtils.ReadFileIntoList(fullPath);
-      return retVal;
+      return FileUtils.ReadFileIntoList(fullPath);
     }
 
     public void Tell(string message, EMsgType msgType)
@@ -61,53 +56,45 @@ namespace Agilent.N5467A.FwAdapter1
 
     public DialogResult Ask(string message, string caption, MessageBoxButtons mbb, MessageBoxDefaultButton mbdb)
     {
-      DialogResult retVal = UserMsg.Ask(message, caption, mbb, mbdb);
-      return retVal;
+      return UserMsg.Ask(message, caption, mbb, mbdb);
     }
 
     public DialogResult Ask(MessageEventArgsWrapper argsWrapper)
     {
-      DialogResult retVal = UserMsg.Ask((ClassConverters.ToFwType(argsWrapper)));
-      return retVal;
+      return UserMsg.Ask(ClassConverters.ToFwType(argsWrapper));
     }
 
     public string AskForData(AskForDataArgsWrapper argsWrapper)
     {
-      string retVal = UserMsg.AskForData(ClassConverters.ToFwType((IFwAskForDataArgsAdapter)argsWrapper));
-      return retVal;
+      return UserMsg.AskForData(ClassConverters.ToFwType(argsWrapper));
     }
 
     public double AskForDouble(AskForDataArgsWrapper argsWrapper)
     {
-      AskForDataArgs args = ClassConverters.ToFwType((IFwAskForDataArgsAdapter)argsWrapper);
-      double retVal = UserMsg.AskForDouble(args.Message, args.Caption);
-      return retVal;
+      AskForDataArgs args = ClassConverters.ToFwType(argsWrapper);
+      return UserMsg.AskForDouble(args.Message, args.Caption);
     }
 
     public long AskForLong(AskForDataArgsWrapper argsWrapper)
     {
-      AskForDataArgs args = ClassConverters.ToFwType((IFwAskForDataArgsAdapter)argsWrapper);
-      long retVal = UserMsg.AskForLong(args.Message, args.Caption);
-      return retVal;
+      AskForDataArgs args = ClassConverters.ToFwType(argsWrapper);
+      return UserMsg.AskForLong(args.Message, args.Caption);
     }
 
     public List<string> ParseMessageBoxButtonNames(string messageBoxButtons)
     {
-      List<string> retVal = StringUtils.ParseMessageBoxButtonNames(messageBoxButtons);
-      return retVal;
+      return StringUtils.ParseMessageBoxButtonNames(messageBoxButtons);
     }
 
     public string FormatSci(double num, int NumSigFigs)
     {
-      string retVal = Utils.FormatSci(num, NumSigFigs);
-      return retVal;
+      return Utils.FormatSci(num, NumSigFigs);
     }
 
     public IFwNode Parse(string expression, bool forUda)
     {
       Node realNode = Evaluator.mParser.Parse(expression, forUda);
-      IFwNode retVal = NodeAdapter.MakeNode(realNode);
-      return retVal;
+      return NodeAdapter.MakeNode(realNode);
     }
 
     public void SetUserMsgUdaFlag()
@@ -132,8 +119,7 @@ namespace Agilent.N5467A.FwAdapter1
 
     public string MakeLimitSummary(LimitsType type, string min, string max)
     {
-      string retVal = ComplianceLimits.MakeLimitSummary(EnumConverters.ToFwType(type), min, max);
-      return retVal;
+      return ComplianceLimits.MakeLimitSummary(EnumConverters.ToFwType(type), min, max);
     }
 
     public string FormatCsv(object[] parms)
@@ -341,8 +327,7 @@ namespace Agilent.N5467A.FwAdapter1
 
     public double RoundToDouble(double value, int roundToPlace)
     {
-      double returnVal = Utils.RoundToDouble(value, roundToPlace);
-      return returnVal;
+      return Utils.RoundToDouble(value, roundToPlace);
     }
 
     private string mFormat(object[] parms)

@@ -232,8 +232,7 @@ namespace Agilent.N5467A.MathLibraryUtilities
             }
             
             var allText = mParameters[parameterIndex].TrimStart(ArrayStartChar).TrimEnd(ArrayEndChar);
-            var tokens = allText.Split(ArrayElementSeparator);
-            return tokens;
+            return allText.Split(ArrayElementSeparator);
         }
 
 
@@ -367,8 +366,7 @@ namespace Agilent.N5467A.MathLibraryUtilities
             if ((m1c.Length != 0) || (m2c.Length != 0))
             {
                 double d;
-                bool isDouble = double.TryParse(valueText, out d);
-                return isDouble;
+                return double.TryParse(valueText, out d);
             }
 
             // we don't allow "x * * x", or "x-- * x"

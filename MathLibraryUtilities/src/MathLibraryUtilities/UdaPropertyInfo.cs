@@ -70,8 +70,7 @@ namespace Agilent.N5467A.MathLibraryUtilities
         {
             get
             {
-                string signature = this.FullName;
-                return signature;
+                return this.FullName;
             }
         }
 
@@ -114,8 +113,7 @@ namespace Agilent.N5467A.MathLibraryUtilities
 
         public override string ToString()
         {
-            string propertyText = this.FullName;
-            return propertyText;
+            return this.FullName;
         }
 
         public override int GetHashCode()

@@ -112,8 +112,7 @@ namespace Agilent.N5467A.MathLibraryUtilities
                     var property = propertyInfo.Value;
                     try
                     {
-                        var value = (double)property.GetValue(null, null);
-                        return value;
+                        return (double)property.GetValue(null, null);
                     }
                     catch (Exception exception)
                     {
@@ -134,8 +133,7 @@ namespace Agilent.N5467A.MathLibraryUtilities
                     var method = methodInfo.Value;
                     try
                     {
-                        var value = (double)method.Invoke(null, parameters.ToArray());
-                        return value;
+                        return (double)method.Invoke(null, parameters.ToArray());
                     }
                     catch (Exception exception)
                     {

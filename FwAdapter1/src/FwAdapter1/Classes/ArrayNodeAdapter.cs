@@ -11,8 +11,7 @@ namespace Agilent.N5467A.FwAdapter1.Classes
 
 		public override string ToString()
 		{
-			string ret = this.mFwObject.ToString();
-			return ret;
+			return this.mFwObject.ToString();
 		}
 	}
 }

@@ -45,8 +45,7 @@ namespace Agilent.N5467A.FwAdapter1.Classes
         {
             get
             {
-                var value = mFwObject.Owner;
-                return value;
+                return mFwObject.Owner;
             }
 
             set
@@ -65,8 +64,7 @@ namespace Agilent.N5467A.FwAdapter1.Classes
         {
             get
             {
-                var value = mFwObject.Args.ToUdaType();
-                return value;
+                return mFwObject.Args.ToUdaType();
             }
 
             set
@@ -85,8 +83,7 @@ namespace Agilent.N5467A.FwAdapter1.Classes
         {
             get
             {
-                var value = mFwObject.TopMost;
-                return value;
+                return mFwObject.TopMost;
             }
 
             set
@@ -105,8 +102,7 @@ namespace Agilent.N5467A.FwAdapter1.Classes
         {
             get
             {
-                var value = mFwObject.StartPosition;
-                return value;
+                return mFwObject.StartPosition;
             }
 
             set
@@ -130,8 +126,7 @@ namespace Agilent.N5467A.FwAdapter1.Classes
         /// </returns>
         public DialogResult ShowDialog(Form form)
         {
-            var value = mFwObject.ShowDialog(form);
-            return value;
+            return mFwObject.ShowDialog(form);
         }
 
         /// <summary>
@@ -183,8 +178,7 @@ namespace Agilent.N5467A.FwAdapter1.Classes
         {
             get
             {
-                var value = mFwObject.TopMost;
-                return value;
+                return mFwObject.TopMost;
             }
 
             set
@@ -203,8 +197,7 @@ namespace Agilent.N5467A.FwAdapter1.Classes
         {
             get
             {
-                var value = mFwObject.StartPosition;
-                return value;
+                return mFwObject.StartPosition;
             }
 
             set
@@ -228,8 +221,7 @@ namespace Agilent.N5467A.FwAdapter1.Classes
         /// </returns>
         public DialogResult ShowDialog(IWin32Window form)
         {
-            var value = mFwObject.ShowDialog(form);
-            return value;
+            return mFwObject.ShowDialog(form);
         }
 
         /// <summary>
@@ -247,8 +239,7 @@ namespace Agilent.N5467A.FwAdapter1.Classes
         {
             get
             {
-                var value = mFwObject.Caption;
-                return value;
+                return mFwObject.Caption;
             }
 
             set
@@ -264,8 +255,7 @@ namespace Agilent.N5467A.FwAdapter1.Classes
         {
             get
             {
-                var value = mFwObject.Data;
-                return value;
+                return mFwObject.Data;
             }
 
             set
@@ -281,8 +271,7 @@ namespace Agilent.N5467A.FwAdapter1.Classes
         {
             get
             {
-                var value = mFwObject.Instructions;
-                return value;
+                return mFwObject.Instructions;
             }
 
             set

@@ -43,8 +43,7 @@ namespace Agilent.N5467A.FwAdapter1.Classes
         /// </returns>
         public override string ToString()
         {
-            var value = mFwObject.ToString();
-            return value;
+            return mFwObject.ToString();
         }
 
         #endregion
@@ -88,8 +87,7 @@ namespace Agilent.N5467A.FwAdapter1.Classes
         {
             get
             {
-                var value = mFwObject.Wrap;
-                return value;
+                return mFwObject.Wrap;
             }
 
             set
@@ -108,8 +106,7 @@ namespace Agilent.N5467A.FwAdapter1.Classes
         {
             get
             {
-                var value = mFwObject.Message;
-                return value;
+                return mFwObject.Message;
             }
 
             set
@@ -128,8 +125,7 @@ namespace Agilent.N5467A.FwAdapter1.Classes
         {
             get
             {
-                var value = mFwObject.Caption;
-                return value;
+                return mFwObject.Caption;
             }
 
             set
@@ -148,8 +144,7 @@ namespace Agilent.N5467A.FwAdapter1.Classes
         {
             get
             {
-                var value = mFwObject.InitialData;
-                return value;
+                return mFwObject.InitialData;
             }
 
             set
@@ -173,8 +168,7 @@ namespace Agilent.N5467A.FwAdapter1.Classes
                 if (fslVersion >= Framework.Api.Singletons.HardwareProfile.AskForDataBrowseFeatureMinFsl)
                 {
                     var newApi = new BrowsePropertyAccessors();
-                    var value = newApi.GetBrowseEnabled(mFwObject);
-                    return value;
+                    return newApi.GetBrowseEnabled(mFwObject);
                 }
 
                 return false;
@@ -207,8 +201,7 @@ namespace Agilent.N5467A.FwAdapter1.Classes
                 if (fslVersion >= Framework.Api.Singletons.HardwareProfile.AskForDataBrowseFeatureMinFsl)
                 {
                     var newApi = new BrowsePropertyAccessors();
-                    var value = newApi.GetBrowseFileType(mFwObject);
-                    return value;
+                    return newApi.GetBrowseFileType(mFwObject);
                 }
 
                 return string.Empty;

@@ -67,8 +67,7 @@ namespace Agilent.N5467A.FwAdapter1.Classes
 		
 		public bool Evaluate(IFwEvaluator eval, double value, ref double margin)
 		{
-			bool ret = this.mFwObject.Evaluate(ClassConverters.ToFwType(eval), value, ref margin);
-			return ret;
+			return this.mFwObject.Evaluate(ClassConverters.ToFwType(eval), value, ref margin);
 		}
 	}
 }

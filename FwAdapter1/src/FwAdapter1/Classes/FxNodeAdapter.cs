@@ -35,8 +35,7 @@ namespace Agilent.N5467A.FwAdapter1.Classes
 
         public override string ToString()
         {
-            string result = mFwObject.ToString();
-            return result;
+            return mFwObject.ToString();
         }
 
         public override IFwNode this[int idx]
@@ -44,8 +43,7 @@ namespace Agilent.N5467A.FwAdapter1.Classes
             get
             {
                 MathExpr.Node fwNode = mFwObject[idx];
-                var node = NodeAdapter.MakeNode(fwNode);
-                return node;
+                return NodeAdapter.MakeNode(fwNode);
             }
         }
         #endregion

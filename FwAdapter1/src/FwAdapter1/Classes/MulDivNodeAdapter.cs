@@ -15,8 +15,7 @@ namespace Agilent.N5467A.FwAdapter1.Classes
 
     public override string ToString()
     {
-      string retVal = mFwObject.ToString();
-      return retVal;
+      return mFwObject.ToString();
     }
   }
 }

@@ -25,8 +25,7 @@ namespace Agilent.N5467A.FwAdapter1.Classes
       get
       {
         Node child = mFwObject[i];
-        IFwNode retVal = MakeNode(child);
-        return retVal;
+        return MakeNode(child);
       }
     }
 

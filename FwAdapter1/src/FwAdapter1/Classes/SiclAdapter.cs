@@ -22,8 +22,7 @@ namespace Agilent.N5467A.FwAdapter1.Classes
 
 		public string Query(string query)
 		{
-			string result = this.mFwObject.Query(query);
-			return result;
+			return this.mFwObject.Query(query);
 		}
 
 		public void Output(string command)
@@ -38,8 +37,7 @@ namespace Agilent.N5467A.FwAdapter1.Classes
 
 		public bool Connect()
 		{
-			bool worked = this.mFwObject.Connect();
-			return worked;
+			return this.mFwObject.Connect();
 		}
 
 		public void Disconnect()

@@ -31,8 +31,7 @@ namespace Agilent.N5467A.FwAdapter1.LowLevelApi
         /// <returns></returns>
         internal static bool Is(string commandLine)
         {
-            var result = (commandLine.Equals("ChangeConnection") || commandLine.StartsWith("ChangeConnection "));
-            return result;
+            return commandLine.Equals("ChangeConnection") || commandLine.StartsWith("ChangeConnection ");
         }
 
 	    protected override string Do()
@@ -65,8 +64,7 @@ namespace Agilent.N5467A.FwAdapter1.LowLevelApi
 
         internal override bool ReferencesConnection(string connectionName)
         {
-            bool result = (GetParameter(1) == connectionName);
-            return result;
+            return GetParameter(1) == connectionName;
         }
 
         internal override void ChangeInternalVariableReference(string currentName, string newName)

@@ -31,8 +31,7 @@ namespace Agilent.N5467A.FwAdapter1.LowLevelApi
         /// <returns></returns>
         internal static bool Is(string commandLine)
         {
-            var result = (commandLine.Equals("CopyDynamicConfigValue") || commandLine.StartsWith("CopyDynamicConfigValue "));
-            return result;
+            return commandLine.Equals("CopyDynamicConfigValue") || commandLine.StartsWith("CopyDynamicConfigValue ");
         }
         protected override string Do()
         {
@@ -44,13 +43,11 @@ namespace Agilent.N5467A.FwAdapter1.LowLevelApi
 
         internal override bool ReferencesInternalVariable(string variableName)
         {
-            bool result = (GetParameter(2) == variableName); 
-            return result;
+            return GetParameter(2) == variableName;
         }
         internal override bool ReferencesConfig(string configName)
         {
-            bool result = (GetParameter(1) == configName); 
-            return result;
+            return GetParameter(1) == configName;
         }
         internal override void ChangeConfigReference(string currentName, string newName)
         {

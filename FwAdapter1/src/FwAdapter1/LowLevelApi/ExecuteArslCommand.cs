@@ -19,8 +19,7 @@ namespace Agilent.N5467A.FwAdapter1.LowLevelApi
 
 		internal static bool Is(string commandLine)
 		{
-			bool ret = commandLine.Equals("ExecuteArsl") || commandLine.StartsWith("ExecuteArsl ");
-			return ret;
+			return commandLine.Equals("ExecuteArsl") || commandLine.StartsWith("ExecuteArsl ");
 		}
 
 		protected override string Do()

@@ -22,8 +22,7 @@ namespace Agilent.N5467A.FwAdapter1.LowLevelApi
 
         internal static bool Is(string commandLine)
         {
-            var result = (commandLine.Equals("HideConfig") || commandLine.StartsWith("HideConfig "));
-            return result;
+            return commandLine.Equals("HideConfig") || commandLine.StartsWith("HideConfig ");
         }
 
         protected override string Do()
@@ -40,8 +39,7 @@ namespace Agilent.N5467A.FwAdapter1.LowLevelApi
 
         internal override bool ReferencesConfig(string configName)
         {
-            bool result = (GetParameter(1) == configName);
-            return result;
+            return GetParameter(1) == configName;
         }
 
         internal override void ChangeInternalVariableReference(string currentName, string newName)

@@ -19,8 +19,7 @@ namespace Agilent.N5467A.FwAdapter1.LowLevelApi
 
         internal static bool Is(string commandLine)
         {
-            bool result = commandLine.Equals("HideTab") || commandLine.StartsWith("HideTab ");
-            return result;
+            return commandLine.Equals("HideTab") || commandLine.StartsWith("HideTab ");
         }
 
         protected override string Do()

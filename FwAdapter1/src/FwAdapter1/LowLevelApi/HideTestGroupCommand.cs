@@ -19,8 +19,7 @@ namespace Agilent.N5467A.FwAdapter1.LowLevelApi
 
 		internal static bool Is(string commandLine)
 		{
-			bool ret = commandLine.Equals("HideTestGroup") || commandLine.StartsWith("HideTestGroup ");
-			return ret;
+			return commandLine.Equals("HideTestGroup") || commandLine.StartsWith("HideTestGroup ");
 		}
 
 		protected override string Do()

@@ -24,8 +24,7 @@ namespace Agilent.N5467A.FwAdapter1.LowLevelApi
 
     internal static bool Is(string commandLine)
     {
-      bool isType = commandLine.Equals("HideTests") || commandLine.StartsWith("HideTests ");
-      return isType;
+      return commandLine.Equals("HideTests") || commandLine.StartsWith("HideTests ");
     }
 
     protected override string Do()

@@ -21,8 +21,7 @@ namespace Agilent.N5467A.FwAdapter1.LowLevelApi
 
         internal static bool Is(string commandLine)
         {
-            bool result = commandLine.Equals("LoadDynamicConfigs") || commandLine.StartsWith("LoadDynamicConfigs ");
-            return result; 
+            return commandLine.Equals("LoadDynamicConfigs") || commandLine.StartsWith("LoadDynamicConfigs ");
         }
 
         protected override string Do()

@@ -103,8 +103,7 @@ namespace Agilent.N5467A.FwAdapter1.LowLevelApi
         return "Valid command, but can only be executed inside a live application.";
       }
 
-      string retVal = Do();
-      return retVal;
+      return Do();
     }
 
     internal string GetParameter(int oneBasedParameterNum)

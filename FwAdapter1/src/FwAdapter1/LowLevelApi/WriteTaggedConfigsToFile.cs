@@ -20,8 +20,7 @@ namespace Agilent.N5467A.FwAdapter1.LowLevelApi
 
 		internal static bool Is(string commandLine)
 		{
-			bool ret = commandLine.Equals("WriteTaggedConfigsToFile") || commandLine.StartsWith("WriteTaggedConfigsToFile ");
-			return ret;
+			return commandLine.Equals("WriteTaggedConfigsToFile") || commandLine.StartsWith("WriteTaggedConfigsToFile ");
 		}
 
 		protected override string Do()

@@ -8,14 +8,12 @@ namespace Agilent.N5467A.FwAdapter1.Singletons
 	{
 		public bool SetVariable(string var, string value)
 		{
-			bool ret = Config.GetInstance().SetVariable(var, value);
-			return ret;
+			return Config.GetInstance().SetVariable(var, value);
 		}
 
 		public string GetVariable(string var)
 		{
-			string ret = Config.GetInstance().GetVariable(var);
-			return ret;
+			return Config.GetInstance().GetVariable(var);
 		}
 
 		public void LoadDynamicConfigs_RequiresFsl17(string fullPath)

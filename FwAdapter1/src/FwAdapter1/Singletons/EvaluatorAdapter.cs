@@ -7,14 +7,12 @@ namespace Agilent.N5467A.FwAdapter1.Singletons
   {
     public double Evaluate(string str)
     {
-      double val = Evaluator.Instance.Evaluate(str);
-      return val;
+      return Evaluator.Instance.Evaluate(str);
     }
 
     public double GetVar(string var)
     {
-      double retVal = Evaluator.Instance.GetVar(var);
-      return retVal;
+      return Evaluator.Instance.GetVar(var);
     }
 
     public bool IsVarDefined(string var)
@@ -24,8 +22,7 @@ namespace Agilent.N5467A.FwAdapter1.Singletons
 
     public string SubstituteVars(string input)
     {
-      string x = Evaluator.Instance.SubstituteVars(input);
-      return x;
+      return Evaluator.Instance.SubstituteVars(input);
     }
 
     public void SetVar(string var, string val)

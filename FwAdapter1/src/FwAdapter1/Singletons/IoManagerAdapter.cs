@@ -13,8 +13,7 @@ namespace Agilent.N5467A.FwAdapter1.Singletons
             get
             {
                 SiclAdapter siclAdapter = new SiclAdapter(IO.Scope);
-                SiclWrapper siclWrapper = new SiclWrapper(siclAdapter);
-                return siclWrapper;
+                return new SiclWrapper(siclAdapter);
             }
         }
 
@@ -22,8 +21,7 @@ namespace Agilent.N5467A.FwAdapter1.Singletons
         {
             Sicl s = IO.GetConnection(name);
             SiclAdapter siclAdapter = new SiclAdapter(s);
-            SiclWrapper siclWrapper = new SiclWrapper(siclAdapter);
-            return siclWrapper;
+            return new SiclWrapper(siclAdapter);
             
         }
     }

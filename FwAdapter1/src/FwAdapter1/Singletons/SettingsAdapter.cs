@@ -55,20 +55,17 @@ namespace Agilent.N5467A.FwAdapter1.Singletons
 
 		public bool SetSetting(string settingName, string newVal)
 		{
-			bool ret = Settings.GetInstance().SetSetting(settingName, newVal);
-			return ret;
+			return Settings.GetInstance().SetSetting(settingName, newVal);
 		}
 
 		public string GetSetting(string variableName)
 		{
-			string ret = Settings.GetInstance().GetSetting(variableName);
-			return ret;
+			return Settings.GetInstance().GetSetting(variableName);
 		}
 
 		public bool HasInternalStringVar(string variableName)
 		{
-			bool ret = Settings.GetInstance().HasSetting(variableName);
-			return ret;
+			return Settings.GetInstance().HasSetting(variableName);
 		}
 
 		public void RemoveInternalStringVar(string variableName)

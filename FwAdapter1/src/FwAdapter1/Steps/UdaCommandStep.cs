@@ -41,8 +41,7 @@ namespace Agilent.N5467A.FwAdapter1.Steps
 
 			set
 			{
-				var ignore = bool.Parse(value);
-				this.IgnoreError = ignore;
+				this.IgnoreError = bool.Parse(value);
 				if (this.IgnoreError)
 				{
 					this.ClearErrors = false;
@@ -54,14 +53,12 @@ namespace Agilent.N5467A.FwAdapter1.Steps
 		{
 			get
 			{
-				string status = this.DoOpc.ToString(CultureInfo.InvariantCulture);
-				return status;
+				return this.DoOpc.ToString(CultureInfo.InvariantCulture);
 			}
 
 			set
 			{
-				var wait = bool.Parse(value);
-				this.DoOpc = wait;
+				this.DoOpc = bool.Parse(value);
 			}
 		}
 

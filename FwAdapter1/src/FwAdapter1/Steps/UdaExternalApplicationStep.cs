@@ -119,8 +119,7 @@ namespace Agilent.N5467A.FwAdapter1.Steps
         {
             get
             {
-                var subbedArgs = Framework.Api.Singletons.Evaluator.SubstituteVars(mArgs);
-                return subbedArgs;
+                return Framework.Api.Singletons.Evaluator.SubstituteVars(mArgs);
             }
 
             set
@@ -466,8 +465,7 @@ namespace Agilent.N5467A.FwAdapter1.Steps
                 return false;
             }
 
-            var ret = mTimeInMilliSecondsRemaining <= 0;
-            return ret;
+            return mTimeInMilliSecondsRemaining <= 0;
         }
 
         /// <summary>
@@ -476,7 +474,6 @@ namespace Agilent.N5467A.FwAdapter1.Steps
         private void mSleep()
         {
             const int Slice = 1000;
-            int allowance;
 
             System.Threading.Thread.Sleep(Slice);
 
@@ -485,8 +482,7 @@ namespace Agilent.N5467A.FwAdapter1.Steps
                 return;
             }
 
-            allowance = Slice;
-            mTimeInMilliSecondsRemaining -= allowance;
+            mTimeInMilliSecondsRemaining -= Slice;
         }
         #endregion
     }

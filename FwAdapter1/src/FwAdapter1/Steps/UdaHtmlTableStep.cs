@@ -39,8 +39,7 @@ namespace Agilent.N5467A.FwAdapter1.Steps
     {
       get
       {
-        string path = Api.Singletons.Evaluator.SubstituteVars(mSourceFullPath);
-        return path;
+        return Api.Singletons.Evaluator.SubstituteVars(mSourceFullPath);
       }
 
       set

@@ -36,8 +36,7 @@ namespace Agilent.N5467A.FwAdapter1.Steps
 		{
 			get
 			{
-				string returnValue = Api.Singletons.Evaluator.SubstituteVars(mScpiPrefix);
-				return returnValue;
+				return Api.Singletons.Evaluator.SubstituteVars(mScpiPrefix);
 			}
 			set
 			{
@@ -49,8 +48,7 @@ namespace Agilent.N5467A.FwAdapter1.Steps
 		{
 			get
 			{
-				string returnValue = Api.Singletons.Evaluator.SubstituteVars(mSourceFullPath);
-				return returnValue;
+				return Api.Singletons.Evaluator.SubstituteVars(mSourceFullPath);
 			}
 			set
 			{
@@ -62,8 +60,7 @@ namespace Agilent.N5467A.FwAdapter1.Steps
 		{
 			get
 			{
-				string returnValue = Api.Singletons.Evaluator.SubstituteVars(mTransferSuffix);
-				return returnValue;
+				return Api.Singletons.Evaluator.SubstituteVars(mTransferSuffix);
 			}
 			set
 			{

@@ -110,8 +110,7 @@ namespace Agilent.N5467A.FwAdapter1.Steps
         public string Execute(IMathModel functionExecutor)
         {
             mMathModel = functionExecutor;
-            var result = mExecute();
-            return result;
+            return mExecute();
         }
 
         #endregion

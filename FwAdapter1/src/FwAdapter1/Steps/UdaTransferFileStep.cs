@@ -68,8 +68,7 @@ namespace Agilent.N5467A.FwAdapter1.Steps
 		public string SourceFullPath {
 			get
 			{
-				string returnValue = Api.Singletons.Evaluator.SubstituteVars(mSourceFullPath);
-				return returnValue;
+				return Api.Singletons.Evaluator.SubstituteVars(mSourceFullPath);
 			}
 			set
 			{
@@ -80,8 +79,7 @@ namespace Agilent.N5467A.FwAdapter1.Steps
 		public string DestinationFullPath {
 			get
 			{
-				string returnValue = Api.Singletons.Evaluator.SubstituteVars(mDestinationFullPath);
-				return returnValue;
+				return Api.Singletons.Evaluator.SubstituteVars(mDestinationFullPath);
 			}
 			set
 			{

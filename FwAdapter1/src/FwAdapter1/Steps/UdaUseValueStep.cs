@@ -127,8 +127,7 @@ namespace Agilent.N5467A.FwAdapter1.Steps
         /// </summary>
         public string Execute()
         {
-            var result = mExecute(null);
-            return result;
+            return mExecute(null);
         }
 
         /// <summary>
@@ -136,8 +135,7 @@ namespace Agilent.N5467A.FwAdapter1.Steps
         /// </summary>
         public string Execute(IFwSiclAdapter io)
         {
-            var result = mExecute(ClassConverters.ToFwType(io));
-            return result;
+            return mExecute(ClassConverters.ToFwType(io));
         }
 
         /// <summary>
@@ -147,8 +145,7 @@ namespace Agilent.N5467A.FwAdapter1.Steps
         {
             MathModel = mathModel;
             StringModel = stringModel;
-            var result = mExecute(null);
-            return result;
+            return mExecute(null);
         }
 
 
@@ -164,8 +161,7 @@ namespace Agilent.N5467A.FwAdapter1.Steps
             double[] doubleArrayResult;
             string[] stringArrayResult;
             mHandleInteraction(io, out debugMessage, out scalarResult, out doubleArrayResult, out stringArrayResult);
-            var result = DoExecute(debugMessage, scalarResult, doubleArrayResult, stringArrayResult);
-            return result;
+            return DoExecute(debugMessage, scalarResult, doubleArrayResult, stringArrayResult);
         }
 
         private void mHandleInteraction(Sicl io, out string debugRunMessage, out string scalarResult, out double[] doubleArrayResult, out string[] stringArrayResult)

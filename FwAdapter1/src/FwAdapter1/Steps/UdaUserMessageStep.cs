@@ -142,8 +142,7 @@ namespace Agilent.N5467A.FwAdapter1.Steps
 
         public string Execute(IFwOneOfNComboAdapter config)
         {
-            var result = Execute(null, ClassConverters.ToFwType(config));
-            return result;
+            return Execute(null, ClassConverters.ToFwType(config));
         }
 
         public string Execute(Form parent, TestStepLib.OneOfNCombo askForDataConfig)
@@ -164,8 +163,7 @@ namespace Agilent.N5467A.FwAdapter1.Steps
         private string mHandleTell(string substitutedMessage)
         {
             Api.StaticMethods.Tell(substitutedMessage, mMessageType);
-            var resultString = DialogResult.OK.ToString();
-            return resultString;
+            return DialogResult.OK.ToString();
         }
 
         private string mHandleAsk(string substitutedMessage)

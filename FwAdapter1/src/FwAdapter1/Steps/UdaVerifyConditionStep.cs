@@ -27,8 +27,7 @@ namespace Agilent.N5467A.FwAdapter1.Steps
             var buttons = mMakeButtons(action);
             var defaultButton = mMakeDefaultButton(action);
 
-            var result = Api.StaticMethods.Ask(message, "Problem Detected", buttons, defaultButton);
-            return result;
+            return Api.StaticMethods.Ask(message, "Problem Detected", buttons, defaultButton);
         }
 
         private static MessageBoxDefaultButton mMakeDefaultButton(ConditionViolationAction action)
@@ -260,8 +259,7 @@ namespace Agilent.N5467A.FwAdapter1.Steps
         {
             if (!mAutoRetryUseTimeout)
                 return false;
-            var now = DateTime.Now;
-            var elapsedTime = now - mStartingTimeStamp;
+            var elapsedTime = DateTime.Now - mStartingTimeStamp;
             var timeLeftMilliseconds = mAutoRetryTimeoutInMilliSeconds - elapsedTime.TotalMilliseconds;
             return timeLeftMilliseconds <= mAutoRetryIntervalInMilliSeconds;
         }

@@ -61,7 +61,7 @@ namespace Agilent.N5467A.FwAdapter1.Steps
         /// </summary>
         public string WriteMode
         {
-            get { return ((WriteFileMode)mWriteMode).ToString(); }
+            get { return mWriteMode.ToString(); }
             set { mWriteMode = (WriteFileMode)Enum.Parse(typeof(WriteFileMode), value); }
         }
 
@@ -126,7 +126,7 @@ namespace Agilent.N5467A.FwAdapter1.Steps
                     {
                         if (index % 500000 == 0)
                         {
-                            var progress = index/(double)numIterations;
+                            var progress = index/numIterations;
                             Api.Singletons.RunManager.TestStepProgress = progress;
                         }
                         index++;
