@@ -630,7 +630,7 @@ namespace Agilent.N5467A.FwAdapter1
 
       public Version AskForDataBrowseFeatureMinFsl
       {
-        get { return new Version("1." + 17); }
+        get { return new Version(1, 17); }
       }
 
       public Boolean IsScopeApplicationRunningLocally()

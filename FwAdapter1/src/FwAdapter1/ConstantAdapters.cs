@@ -8,6 +8,6 @@ namespace Agilent.N5467A.FwAdapter1
     public class ConstantAdapters : IFwConstants
     {
         public double Mega { get { return 1e6; } }
-        public int UdaConsoleApplicationStepTimeoutGranularity { get { return 10; } }
+        public int UdaConsoleApplicationStepTimeoutGranularity { get { return Steps.UdaConsoleApplicationStep.TimeoutGranularity; } }
     }
 }

@@ -13,7 +13,7 @@ namespace Agilent.N5467A.FwAdapter1.Classes
     {
         #region Fields
 
-        private new readonly NegateNode mFwObject;
+        private readonly NegateNode mFwObject;
 
         #endregion
 
