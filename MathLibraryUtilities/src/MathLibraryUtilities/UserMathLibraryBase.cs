@@ -171,9 +171,7 @@ namespace Agilent.N5467A.MathLibraryUtilities
                 return false;
             }
 
-            var cc = propertyInfo.PropertyType == typeof(double);
-
-            return cc;
+            return propertyInfo.PropertyType == typeof(double);
         }
 
         private static bool mIsConformingMethod(MethodInfo methodInfo)
