@@ -118,6 +118,8 @@ namespace Agilent.N5467A.FwAdapter1
         mApplicationFullPath = Path.GetFullPath(applicationFullPath);
         mEchoConsoleProcess = echoConsoleProcess;
         mMostRecentResponse = String.Empty;
+        mSuccessResponse = String.Empty;
+        mFailureResponse = String.Empty;
         mResponseContainedFailureText = false;
         mResponseContainedSuccessText = false;
 
