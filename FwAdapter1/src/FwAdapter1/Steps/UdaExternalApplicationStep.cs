@@ -321,6 +321,7 @@ namespace Agilent.N5467A.FwAdapter1.Steps
                 }
 
                 string fullPath;
+                var args = mArgs;
 
                 if (string.IsNullOrEmpty(ScriptFileName))
                 {
@@ -357,13 +358,13 @@ namespace Agilent.N5467A.FwAdapter1.Steps
 
                         configPath = BasicStringUtils.TerminateStringWithOneInstanceOf(configPath, char.Parse(DirectoryChar));
 
-                        Args = BasicStringUtils.ReplaceDelimitedSubstring(
+                        args = BasicStringUtils.ReplaceDelimitedSubstring(
                             '%',
                             new List<string>() { "%CFG:", "%EV:", "%STG:" },
-                            mArgs,
+                            args,
                             configPath);
 
-                        Args = mArgs.Replace(DirectoryChar + DirectoryChar, DirectoryChar);
+                        args = args.Replace(DirectoryChar + DirectoryChar, DirectoryChar);
                     }
                 }
                 else
@@ -391,7 +392,7 @@ namespace Agilent.N5467A.FwAdapter1.Steps
                     fullPath = Path.Combine(fullPath, ScriptFileName);
                 }
 
-                process.StartInfo.Arguments = string.IsNullOrEmpty(Args) ? string.Empty : Args;
+                process.StartInfo.Arguments = string.IsNullOrEmpty(args) ? string.Empty : Framework.Api.Singletons.Evaluator.SubstituteVars(args);
                 process.StartInfo.FileName = fullPath;
                 process.StartInfo.WorkingDirectory = WorkingDirectory;
 
@@ -445,6 +446,11 @@ namespace Agilent.N5467A.FwAdapter1.Steps
 
                 if (mTimedOut())
                 {
+                    if (!process.HasExited)
+                    {
+                        process.Kill();
+                    }
+
                     throw new ConstraintException("Timed out (exceeded " + TimeoutInMilliseconds + " ms)");
                 }
             }
