@@ -230,7 +230,7 @@ namespace Agilent.N5467A.FwAdapter1.Steps
                 case VariableType.ConfigChoice:
                     if (!toSuppress)
                     {
-                        var ucForm = new UserConfigComboDialog
+                        using (var ucForm = new UserConfigComboDialog
                             {
                                 Caption = "Select Config Choice",
                                 Instructions = substitutedMessage,
@@ -238,11 +238,13 @@ namespace Agilent.N5467A.FwAdapter1.Steps
                                 CanEdit = askForDataConfig.CanEdit,
                                 StartPosition = FormStartPosition.CenterParent,
                                 SelectedChoiceValue = data,
-                            };
-                        var ucFormResult = ucForm.ShowDialog(parent);
-                        if (ucFormResult == DialogResult.Cancel)
-                            throw new UserCancelledTestException();
-                        dataResult = ucForm.SelectedChoiceValue;
+                            })
+                        {
+                            var ucFormResult = ucForm.ShowDialog(parent);
+                            if (ucFormResult == DialogResult.Cancel)
+                                throw new UserCancelledTestException();
+                            dataResult = ucForm.SelectedChoiceValue;
+                        }
                     }
                     if (setOutputVar)
                         Api.Singletons.Config.SetVariable(AskForDataVariableName, dataResult);
