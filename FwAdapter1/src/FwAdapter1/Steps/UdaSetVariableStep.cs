@@ -78,7 +78,7 @@ namespace Agilent.N5467A.FwAdapter1.Steps
 				double value;
 				try
 				{
-					value = double.Parse(textValue);
+					value = double.Parse(textValue, System.Globalization.CultureInfo.InvariantCulture);
 					if (double.IsNaN(value))
 					{
 						throw new FormatException();

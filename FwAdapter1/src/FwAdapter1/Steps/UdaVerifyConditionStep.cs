@@ -184,12 +184,12 @@ namespace Agilent.N5467A.FwAdapter1.Steps
                 double readbackAsValue;
                 if (string.IsNullOrEmpty(ParseCharacters))
                 {
-                    readbackAsValue = double.Parse(readback);
+                    readbackAsValue = double.Parse(readback, System.Globalization.CultureInfo.InvariantCulture);
                 }
                 else
                 {
                     var parseIndex = int.Parse(IndexToUseOneBased) - 1;
-                    readbackAsValue = double.Parse(Utils.GetParsedValue(readback, ParseCharacters, parseIndex, Query));
+                    readbackAsValue = double.Parse(Utils.GetParsedValue(readback, ParseCharacters, parseIndex, Query), System.Globalization.CultureInfo.InvariantCulture);
                 }
 
                 InstrumentConditionInfo conditionInfo;
