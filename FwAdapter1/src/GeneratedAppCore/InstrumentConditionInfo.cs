@@ -6,6 +6,7 @@ namespace Agilent.N5467A.GeneratedAppCore
     public class InstrumentConditionInfo
     {
         private readonly bool mConditionMet;
+        private readonly double mMargin;
         private readonly string mMessage;
 
         /// <param name="conditionMet">Whether the value meets the limits.</param>
@@ -14,12 +15,18 @@ namespace Agilent.N5467A.GeneratedAppCore
         public InstrumentConditionInfo(bool conditionMet, double margin, string message)
         {
             mConditionMet = conditionMet;
+            mMargin = margin;
             mMessage = message;
         }
 
         public bool ConditionMet
         {
             get { return mConditionMet; }
+        }
+
+        public double Margin
+        {
+            get { return mMargin; }
         }
 
         public string Message
