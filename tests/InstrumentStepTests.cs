@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Threading;
@@ -51,6 +52,21 @@ namespace Agilent.N5467A.Tests
             finally
             {
                 addIn.Events.OnUserDefinedTestGroupEnded();
+            }
+        }
+
+        /// <summary>A run of the "User Defined" group on a host whose numbers take a decimal comma.</summary>
+        internal static void RunGroupWithDecimalComma(AddInHarness addIn)
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                RunGroup(addIn);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
             }
         }
 
@@ -185,6 +201,7 @@ namespace Agilent.N5467A.Tests
             {
                 FW.IO.Scope.Output(":MEASure:RESults 0.1,0.45");
                 RunGroup(addIn);
+                RunGroupWithDecimalComma(addIn);
 
                 FW.IO.Scope.Output(":MEASure:RESults 0.45,0.7,0.1");
                 var e = Assert.Throws<InvalidConfigurationException>(() => RunGroup(addIn));

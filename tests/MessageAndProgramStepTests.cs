@@ -209,8 +209,10 @@ namespace Agilent.N5467A.Tests
                 new UdaLowLevelApiCommandStep { CommandLine = "LoadDynamicConfigs " + configs }.PerformStep();
                 var step = new UdaUserMessageStep { Message = "Pick the probe", AskForData = "True", AskForDataVariableType = "ConfigChoice", AskForDataVariableName = "Probe" };
                 string shown = null;
+                UserConfigComboDialog asked = null;
                 mOnDialog<UserConfigComboDialog>(dialog =>
                 {
+                    asked = dialog;
                     var combo = dialog.Controls.OfType<ComboBox>().Single();
                     shown = dialog.Text + "|" + dialog.Controls.OfType<Label>().Single().Text + "|" + string.Join(",", combo.Items.Cast<string>());
                     combo.SelectedIndex = 2;
@@ -219,6 +221,7 @@ namespace Agilent.N5467A.Tests
 
                 step.PerformStep();
                 Assert.Equal("Select Config Choice|Pick the probe|10:1,1:1,20:1", shown);
+                Assert.True(asked.IsDisposed);
                 Assert.Equal("20:1", Api.Singletons.Evaluator.SubstituteVars("%CFG:Probe%"));
                 new UdaLowLevelApiCommandStep { CommandLine = "WriteTaggedConfigsToFile Bench " + written }.PerformStep();
                 Assert.Equal(new[] { "[Bench]", "Probe=20:1" }, File.ReadAllLines(written));
@@ -318,6 +321,10 @@ namespace Agilent.N5467A.Tests
                     command.TimeoutInMilliseconds = "300";
                     var timedOut = Assert.Throws<ArgumentException>(() => command.Execute(path, null));
                     Assert.StartsWith("ConsoleApp command timed out (response did not contain text: 'OK' within 300ms).", timedOut.Message);
+                    // Without a success text, the response of this command, not the earlier success or failure.
+                    command.SuccessText = string.Empty;
+                    command.Command = "MEASURE 3";
+                    Assert.Equal("MEASURE 3", command.Execute(path, null));
                 }
                 finally
                 {
@@ -368,6 +375,10 @@ namespace Agilent.N5467A.Tests
                 RunGroup(addIn);
 
                 Assert.Equal(script + "\n", File.ReadAllText(output));
+                // A run keeps the step's arguments as written, placeholders and all.
+                var step = new UdaExternalApplicationStep { ExecuteFullPath = "/bin/sh", Args = "%SCRIPTS%/write.sh " + output, DirectoryChar = "/", OutputFullPath = output };
+                step.PerformStep();
+                Assert.Equal("%SCRIPTS%/write.sh " + output, step.Args);
             }
         }
 
@@ -409,11 +420,16 @@ namespace Agilent.N5467A.Tests
         [Fact]
         public void ExternalAppWaitingEndsOnTheTimeoutOrWhenTheUserStops()
         {
+            var name = mNewConsoleAppName();
             using (var addIn = new AddInHarness())
             {
-                var step = new UdaExternalApplicationStep { ExecuteFullPath = "/bin/true", OutputFullPath = Path.Combine(addIn.Folder, "none.txt"), UseTimeout = "True", TimeoutInMilliseconds = "1000" };
+                // A program that writes no output: on the timeout it is ended.
+                var program = Path.Combine(addIn.Folder, name);
+                File.Copy("/bin/sleep", program);
+                var step = new UdaExternalApplicationStep { ExecuteFullPath = program, Args = "120", OutputFullPath = Path.Combine(addIn.Folder, "none.txt"), UseTimeout = "True", TimeoutInMilliseconds = "1000" };
 
                 Assert.Equal("Timed out (exceeded 1000 ms)", Assert.Throws<ConstraintException>(() => step.Execute()).Message);
+                Assert.True(mEnds(name));
 
                 step.UseTimeout = "False";
                 try
@@ -424,6 +440,7 @@ namespace Agilent.N5467A.Tests
                 finally
                 {
                     FW.Run.UserStopped = false;
+                    mKill(name);
                 }
                 Assert.Contains("[Warning] The test will be stopped, but the external application will not be notified.", addIn.Output);
             }

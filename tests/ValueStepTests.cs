@@ -36,6 +36,9 @@ namespace Agilent.N5467A.Tests
                 RunGroup(addIn);
 
                 Assert.Equal(0.35, Api.Singletons.Evaluator.GetVar("Vpp"));
+                FW.IO.Scope.Output(":MEASure:VPP CHANnel1 +1.5E-01");
+                RunGroupWithDecimalComma(addIn);
+                Assert.Equal(0.15, Api.Singletons.Evaluator.GetVar("Vpp"));
             }
         }
 
